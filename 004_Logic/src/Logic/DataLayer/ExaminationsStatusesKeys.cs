@@ -1,0 +1,6 @@
+namespace DataLayer.VelvoDex.IMP {
+   public enum ExaminationsStatusesKeys {
+      ACTIVE = 1,
+      CLOSE = 2
+   }
+}

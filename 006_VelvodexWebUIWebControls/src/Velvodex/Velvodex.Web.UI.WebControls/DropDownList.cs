@@ -1,0 +1,23 @@
+using System;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace Velvodex.Web.UI.WebControls
+{
+    public class DropDownList : System.Web.UI.WebControls.DropDownList
+    {
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+        }
+
+
+	    public string Message
+	    {
+	        set
+	        {
+	            Attributes.Add("onChange", "if (confirm('" + value + "')==false) {this.selectedIndex=0; return false;}");
+	        }
+	    } 
+    }
+}
