@@ -134,6 +134,7 @@ namespace DataLayer.VelvoDex.IMP
       //Wykonanie operacji w zależności od stanu IsNew
       if (IsNew) IdEmployeesWorkPlaces = Insert();
       else Update();
+      FillCheckDateTo();
 
       return IdEmployeesWorkPlaces;
     }
@@ -145,6 +146,7 @@ namespace DataLayer.VelvoDex.IMP
     {
       //Wykonanie deleta na tabeli
       DBDelete();
+      FillCheckDateTo();
     }
 
     #endregion

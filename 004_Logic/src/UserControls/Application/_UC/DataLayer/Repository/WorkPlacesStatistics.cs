@@ -39,7 +39,7 @@ namespace DataLayer.VelvoDex.IMP
        {
          for (int i = 0; i < DS.Tables[0].Rows.Count; i++)
          {
-           if (DS.Tables[0].Rows[i]["Sex"].ToString() == Sex.Woman.ToString()) { WomenAmount++; }
+           if (DS.Tables[0].Rows[i]["Sex"].ToString() == ((int)Sex.Woman).ToString()) { WomenAmount++; } else MenAmount++;
            if (DS.Tables[0].Rows[i]["Age"].ToString() == "0") YoungAmount++;
          }
          AllEmployees = DS.Tables[0].Rows.Count;

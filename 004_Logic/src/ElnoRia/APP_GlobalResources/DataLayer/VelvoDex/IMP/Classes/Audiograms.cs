@@ -286,7 +286,7 @@ namespace DataLayer.VelvoDex.IMP
         public static Audiograms LastAudiogram(Int32 IdEmployees)
         {
             DbSQL db = new DbSQL();
-            db.Query = "SELECT TOP 1 IdAudiograms FROM EmployeesExaminations WHERE IdEmployees=@IdEmployees ORDER BY EmployeesExaminations.IDEmployeesExaminations DESC";
+            db.Query = "SELECT IdAudiograms FROM Audiograms WHERE IdEmployeesExaminations=(SELECT TOP 1 IdEmployeesExaminations FROM EmployeesExaminations WHERE IdEmployees=@IdEmployees ORDER BY EmployeesExaminations.IDEmployeesExaminations DESC)";
             db.QueryValuesAdd("IdEmployees", IdEmployees);
             return new Audiograms(Int32.Parse(db.SQLRESULT("IdAudiograms")));
         }

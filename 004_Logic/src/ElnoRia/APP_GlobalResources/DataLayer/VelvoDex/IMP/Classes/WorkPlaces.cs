@@ -164,7 +164,7 @@ namespace DataLayer.VelvoDex.IMP
             }
             if (Descriptions != "")
             {
-                db.Query += " AND Descriptions LIKE '%'+@Descriptions+'%'";
+                db.Query += " AND Description LIKE '%'+@Descriptions+'%'";
                 db.QueryValuesAdd("Descriptions", Descriptions);
             }
             if (Department != "")

@@ -1,0 +1,68 @@
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using System.Web;
+using System.Web.SessionState;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Backend.Tests
+{
+    /// <summary>
+    /// Joins the back end as the web application does: the database installed by USLClinet on the
+    /// SQL Server stand-in, HttpContext.Current with Application set as Global.asax sets it and a Session, culture pl-PL.
+    /// </summary>
+    public abstract class BackendTest
+    {
+        static readonly string Address = Setting("STANDIN_ADDRESS", "127.0.0.1");
+        static readonly string Port = Setting("STANDIN_PORT", "14330");
+        protected static readonly string Server = Address + "," + Port;
+        protected const string Database = "VelvoDexTests", User = "velvodex", Pass = "VelvoDex1";
+        protected static readonly string ConnectionStr = "Server=" + Server + ";Database=" + Database + ";UID=" + User + ";PWD=" + Pass + ";";
+        static readonly Lazy<string> Installed = new Lazy<string>(() => Install(Database));
+
+        static string Setting(string name, string value) => Environment.GetEnvironmentVariable(name) ?? value;
+
+        /// <summary>Runs USLClinet as the README does and returns what it printed.</summary>
+        protected static string Install(string database)
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            var start = new ProcessStartInfo("mono", "USLClinet.exe \"" + Server + "\" " + database + " " + User + " " + Pass + " " +
+                Setting("ADMIN_USER", "sa") + " " + Setting("ADMIN_PASS", "StandInAdmin1") + " DbLayer/Db.sql")
+            { WorkingDirectory = dir, RedirectStandardOutput = true, UseShellExecute = false };
+            using (var process = Process.Start(start))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
+        }
+
+        protected static string InstallOutput => Installed.Value;
+
+        protected BackendTest()
+        {
+            Assert.NotNull(Installed.Value);
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("pl-PL");
+            HttpContext.Current = NewContext("http://localhost/Default.aspx", "");
+            HttpContext.Current.Application["ConnectionStr"] = ConnectionStr;
+            HttpContext.Current.Application["ConnectionStrLocal"] = ConnectionStr;
+            HttpContext.Current.Application["ConnectionStrPublic"] = ConnectionStr;
+            foreach (string cache in new[] { "FactorsQ", "FactorskHz", "FactorsPrf" })
+                HttpContext.Current.Application.Remove(cache);
+        }
+
+        protected static HttpContext NewContext(string url, string query)
+        {
+            var context = new HttpContext(new HttpRequest("", url, query), new HttpResponse(TextWriter.Null));
+            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test", new SessionStateItemCollection(),
+                new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseUri, SessionStateMode.InProc, false));
+            return context;
+        }
+
+        protected static DateTime D(int year, int month, int day) => new DateTime(year, month, day);
+    }
+}
