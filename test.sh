@@ -7,7 +7,7 @@ if ! dpkg -s $packages >/dev/null 2>&1; then
   apt-get update
   DEBIAN_FRONTEND=noninteractive apt-get install -y $packages
 fi
-dotnet build Backend.slnx -nologo -v q
+dotnet build Backend.slnx -nologo -v q -clp:ErrorsOnly
 stubs/standin.sh start
 set -a; . stubs/settings.env; set +a
 nuget="$(dotnet nuget locals global-packages --list | sed 's/^[^:]*: *//')"
