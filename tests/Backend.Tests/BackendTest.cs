@@ -24,6 +24,14 @@ namespace Backend.Tests
         protected static readonly string ConnectionStr = "Server=" + Server + ";Database=" + Database + ";UID=" + User + ";PWD=" + Pass + ";";
         static readonly Lazy<string> Installed = new Lazy<string>(() => Install(Database));
 
+        static BackendTest()
+        {
+            // System.Web reads its configuration as in an application rooted at the test's folder
+            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            AppDomain.CurrentDomain.SetData(".appId", "Backend.Tests");
+        }
+
         static string Setting(string name, string value) => Environment.GetEnvironmentVariable(name) ?? value;
 
         /// <summary>Runs USLClinet as the README does and returns what it printed.</summary>

@@ -1,8 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Web;
-using System.Xml.Serialization;
 using DataLayer.VelvoDex.IMP;
 using Xunit;
 
@@ -82,16 +79,6 @@ namespace Backend.Tests
         [Fact]
         public void CertificatesAAndBAreSavedAsXmlAndReadBack()
         {
-            // Mono reads XmlSerializer's settings once, through the hosted web configuration: read them outside the request
-            var Context = HttpContext.Current;
-            HttpContext.Current = null;
-            foreach (object Certificate in new object[] { new ExaminationsCertificatesA(), new ExaminationsCertificatesB() })
-            {
-                var Writer = new StringWriter();
-                new XmlSerializer(Certificate.GetType()).Serialize(Writer, Certificate);
-                new XmlSerializer(Certificate.GetType()).Deserialize(new StringReader(Writer.ToString()));
-            }
-            HttpContext.Current = Context;
             var Examination = Examine(NewEmployee().IdEmployees, D(2023, 2, 1), 10);
             var A = new ExaminationsCertificatesA(Examination.IdEmployeesExaminations) { NameAll = "Edward Badany", Result = "Zdolny", NextDate = D(2025, 2, 1) };
             A.Save();
