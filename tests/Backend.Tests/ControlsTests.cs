@@ -104,14 +104,15 @@ namespace Backend.Tests
             Assert.Contains("onclick=\"Info_obj.MoveDiv(&#39;Y&#39;, -2);\"", Html);
             Assert.Contains("var Info_obj=new Velvodex.Web.UI.WebControls.Panel('Info', 'Info', 'Info_Image');", Html);
 
+            var Served = new StringWriter();
             foreach (Match Resource in Regex.Matches(Html, "WebResource.axd\\?([^\"]+)\""))
             {
-                var Output = new StringWriter();
-                var Context = new HttpContext(new SimpleWorkerRequest("WebResource.axd", HttpUtility.HtmlDecode(Resource.Groups[1].Value), Output));
+                var Context = new HttpContext(new SimpleWorkerRequest("WebResource.axd", HttpUtility.HtmlDecode(Resource.Groups[1].Value), Served));
                 ((IHttpHandler)new AssemblyResourceLoader()).ProcessRequest(Context);
                 Context.Response.Flush();
-                Assert.Matches("Velvodex.Web.UI.WebControls.Panel = function|GIF89a", Output.ToString());
             }
+            Assert.Contains("Velvodex.Web.UI.WebControls.Panel = function", Served.ToString());
+            Assert.Contains("GIF89a", Served.ToString());
         }
 
         [Fact]
