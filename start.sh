@@ -30,7 +30,7 @@ cp Backend/bin/Debug/net48/VelvoDex.Backend.dll 006_VelvodexWebUIWebControls/src
 [ -f "$run/fastcgi.pid" ] && kill "$(cat "$run/fastcgi.pid")" 2>/dev/null || true
 [ -f "$run/nginx.pid" ] && kill "$(cat "$run/nginx.pid")" 2>/dev/null || true
 sleep 1
-nohup fastcgi-mono-server4 /applications=/:"$root/web" /socket=tcp:127.0.0.1:"$FASTCGI_PORT" >"$run/fastcgi.log" 2>&1 &
+LANG=C.UTF-8 nohup fastcgi-mono-server4 /applications=/:"$root/web" /socket=tcp:127.0.0.1:"$FASTCGI_PORT" >"$run/fastcgi.log" 2>&1 &
 echo $! >"$run/fastcgi.pid"
 cat >"$run/nginx.conf" <<CONF
 daemon on;

@@ -31,7 +31,7 @@
 </script>
 <!DOCTYPE html>
 <html>
-<head><title>VelvoDex</title></head>
+<head><meta charset="utf-8" /><title>VelvoDex</title></head>
 <body>
 <form id="Form" runat="server">
     <h1>Pracownicy</h1>
