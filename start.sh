@@ -8,18 +8,13 @@ root="$(pwd)"
 . web/settings.env
 . stubs/settings.env
 run="$root/web/.run"
+stop_web() { for name in nginx fastcgi; do [ -f "$run/$name.pid" ] && kill "$(cat "$run/$name.pid")" 2>/dev/null || true; done; }
 if [ "${1:-}" = "stop" ]; then
-  [ -f "$run/nginx.pid" ] && kill "$(cat "$run/nginx.pid")" 2>/dev/null || true
-  [ -f "$run/fastcgi.pid" ] && kill "$(cat "$run/fastcgi.pid")" 2>/dev/null || true
+  stop_web
   stubs/standin.sh stop
   exit 0
 fi
-packages="mono-devel mariadb-server mono-fastcgi-server4 nginx-light"
-if ! dpkg -s $packages >/dev/null 2>&1; then
-  apt-get update
-  DEBIAN_FRONTEND=noninteractive apt-get install -y $packages
-fi
-dotnet build Backend.slnx -nologo -v q -clp:ErrorsOnly
+./build.sh
 stubs/standin.sh start
 if [ -z "$(mysql -N -e "SHOW DATABASES LIKE '$DB_NAME'")" ]; then
   (cd 005_DataControl/src/USLClinet/bin/Debug/net48 &&
@@ -27,11 +22,11 @@ if [ -z "$(mysql -N -e "SHOW DATABASES LIKE '$DB_NAME'")" ]; then
 fi
 mkdir -p web/bin "$run"
 cp Backend/bin/Debug/net48/VelvoDex.Backend.dll 006_VelvodexWebUIWebControls/src/Velvodex/Velvodex.Web.UI.WebControls/bin/Debug/net48/Velvodex.Web.UI.WebControls.dll web/bin/
-[ -f "$run/fastcgi.pid" ] && kill "$(cat "$run/fastcgi.pid")" 2>/dev/null || true
-[ -f "$run/nginx.pid" ] && kill "$(cat "$run/nginx.pid")" 2>/dev/null || true
+stop_web
 sleep 1
 LANG=C.UTF-8 nohup fastcgi-mono-server4 /applications=/:"$root/web" /socket=tcp:127.0.0.1:"$FASTCGI_PORT" >"$run/fastcgi.log" 2>&1 &
 echo $! >"$run/fastcgi.pid"
+for _ in $(seq 30); do (exec 3<>"/dev/tcp/127.0.0.1/$FASTCGI_PORT") 2>/dev/null && break; sleep 1; done
 cat >"$run/nginx.conf" <<CONF
 daemon on;
 pid $run/nginx.pid;

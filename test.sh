@@ -2,12 +2,7 @@
 # Installs what a fresh machine lacks, builds everything, starts the SQL Server stand-in (stubs/) and runs the tests.
 set -euo pipefail
 cd "$(dirname "$0")"
-packages="mono-devel mariadb-server mono-fastcgi-server4 nginx-light"
-if ! dpkg -s $packages >/dev/null 2>&1; then
-  apt-get update
-  DEBIAN_FRONTEND=noninteractive apt-get install -y $packages
-fi
-dotnet build Backend.slnx -nologo -v q -clp:ErrorsOnly
+./build.sh
 stubs/standin.sh start
 set -a; . stubs/settings.env; set +a
 nuget="$(dotnet nuget locals global-packages --list | sed 's/^[^:]*: *//')"
