@@ -140,9 +140,8 @@ public static class TSql
             {
                 int c = Close(t, n);
                 var a = Args(t, n, c);
-                if (a.Count == 3)
-                    return Replace(t, i, c, a[0].Equals("day", StringComparison.OrdinalIgnoreCase)
-                        ? $"(TO_DAYS({a[2]})-TO_DAYS({a[1]}))" : $"TIMESTAMPDIFF({a[0]},{a[1]},{a[2]})");
+                if (a.Count == 3 && a[0].Equals("day", StringComparison.OrdinalIgnoreCase))
+                    return Replace(t, i, c, $"(TO_DAYS({a[2]})-TO_DAYS({a[1]}))");
             }
             if (call && word == "CONVERT")
             {
@@ -229,13 +228,10 @@ public static class TSql
         if (first >= 0 && t[first].Is("IF"))
         {
             int n = Next(t, first);
-            bool not = t[n].Is("NOT");
-            if (not) n = Next(t, n);
             if (t[n].Is("EXISTS"))
             {
                 int open = Next(t, n), close = Close(t, open);
-                string sub = Expression(Join(t.GetRange(open, close - open + 1)));
-                steps.Add(new Step(null, (not ? "SELECT NOT EXISTS" : "SELECT EXISTS") + sub));
+                steps.Add(new Step(null, "SELECT EXISTS" + Expression(Join(t.GetRange(open, close - open + 1)))));
                 statement = Join(t.Skip(close + 1)).Trim();
             }
         }

@@ -306,7 +306,7 @@ public sealed class TdsSession
             byte type = Byte();
             switch (type)
             {
-                case 0x26: case 0x68: case 0x6D: case 0x6F: case 0x6E:
+                case 0x26: case 0x68: case 0x6D: case 0x6F:
                 {
                     Byte();
                     int n = Byte();
@@ -317,7 +317,6 @@ public sealed class TdsSession
                         0x26 => n switch { 1 => (object)(int)b[0], 2 => (int)BitConverter.ToInt16(b), 4 => BitConverter.ToInt32(b), _ => BitConverter.ToInt64(b) },
                         0x68 => b[0] != 0,
                         0x6D => n == 4 ? (double)BitConverter.ToSingle(b) : BitConverter.ToDouble(b),
-                        0x6E => (n == 4 ? BitConverter.ToInt32(b) : ((long)BitConverter.ToInt32(b) << 32 | BitConverter.ToUInt32(b, 4))) / 10000m,
                         _ => n == 4
                             ? new DateTime(1900, 1, 1).AddDays(BitConverter.ToUInt16(b)).AddMinutes(BitConverter.ToUInt16(b, 2))
                             : new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(b)).AddMilliseconds(BitConverter.ToUInt32(b, 4) * 10 / 3.0)
@@ -330,21 +329,10 @@ public sealed class TdsSession
                     var b = Bytes(3);
                     return new DateTime(1, 1, 1).AddDays(b[0] | b[1] << 8 | b[2] << 16);
                 }
-                case 0x6A: case 0x6C:
-                {
-                    Byte(); Byte();
-                    int scale = Byte();
-                    int n = Byte();
-                    if (n == 0) return null;
-                    var b = Bytes(n);
-                    var digits = new System.Numerics.BigInteger(b.AsSpan(1), isUnsigned: true);
-                    decimal v = (decimal)digits / (decimal)Math.Pow(10, scale);
-                    return b[0] == 1 ? v : -v;
-                }
-                case 0xE7: case 0xA7: case 0xEF: case 0xAF: case 0xA5: case 0xAD:
+                case 0xE7: case 0xA7:
                 {
                     int max = UInt16();
-                    byte[] collation = type == 0xA5 || type == 0xAD ? null : Bytes(5);
+                    byte[] collation = Bytes(5);
                     byte[] data;
                     if (max == 0xFFFF) data = Plp();
                     else
@@ -353,8 +341,7 @@ public sealed class TdsSession
                         data = n == 0xFFFF ? null : Bytes(n);
                     }
                     if (data == null) return null;
-                    if (collation == null) return data;
-                    if (type == 0xE7 || type == 0xEF) return Encoding.Unicode.GetString(data);
+                    if (type == 0xE7) return Encoding.Unicode.GetString(data);
                     int lcid = collation[0] | collation[1] << 8 | (collation[2] & 0x0F) << 16;
                     return (lcid == 0x0415 ? Cp1250 : Cp1252).GetString(data);
                 }

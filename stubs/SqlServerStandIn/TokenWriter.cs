@@ -84,7 +84,7 @@ public sealed class TokenWriter
         if (t == typeof(long) || t == typeof(uint) || t == typeof(ulong)) return Kind.BigInt;
         if (t == typeof(float)) return Kind.Real;
         if (t == typeof(double) || t == typeof(decimal)) return Kind.Float;
-        if (t == typeof(DateTime) || t == typeof(DateOnly)) return Kind.DateTime;
+        if (t == typeof(DateTime)) return Kind.DateTime;
         return Kind.Text;
     }
 
@@ -140,7 +140,7 @@ public sealed class TokenWriter
                 case Kind.Bit: _w.Write((byte)1); _w.Write((byte)(Convert.ToUInt64(v is bool b ? (b ? 1 : 0) : v) != 0 ? 1 : 0)); break;
                 case Kind.DateTime:
                 {
-                    DateTime d = v is DateOnly o ? o.ToDateTime(TimeOnly.MinValue) : (DateTime)v;
+                    var d = (DateTime)v;
                     var day = d.Date;
                     _w.Write((byte)8);
                     _w.Write((int)(day - new DateTime(1900, 1, 1)).TotalDays);
