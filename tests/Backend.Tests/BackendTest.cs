@@ -55,7 +55,8 @@ namespace Backend.Tests
         {
             Assert.NotNull(Installed.Value);
             Thread.CurrentThread.CurrentCulture = new CultureInfo("pl-PL");
-            HttpContext.Current = NewContext("http://localhost/Default.aspx", "");
+            HttpContext.Current = WithSession(new HttpContext(new HttpRequest("", "http://localhost/Default.aspx", ""), new HttpResponse(TextWriter.Null)),
+                new SessionStateItemCollection());
             HttpContext.Current.Application["ConnectionStr"] = ConnectionStr;
             HttpContext.Current.Application["ConnectionStrLocal"] = ConnectionStr;
             HttpContext.Current.Application["ConnectionStrPublic"] = ConnectionStr;
@@ -63,10 +64,9 @@ namespace Backend.Tests
                 HttpContext.Current.Application.Remove(cache);
         }
 
-        protected static HttpContext NewContext(string url, string query)
+        protected static HttpContext WithSession(HttpContext context, SessionStateItemCollection items)
         {
-            var context = new HttpContext(new HttpRequest("", url, query), new HttpResponse(TextWriter.Null));
-            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test", new SessionStateItemCollection(),
+            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test", items,
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseUri, SessionStateMode.InProc, false));
             return context;
         }

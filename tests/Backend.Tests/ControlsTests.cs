@@ -51,9 +51,7 @@ namespace Backend.Tests
         {
             var Output = new StringWriter();
             var Query = new NameValueCollection(Form ?? new NameValueCollection());
-            var Context = new HttpContext(new SimpleWorkerRequest("Default.aspx", ToQuery(Query), Output));
-            SessionStateUtility.AddHttpSessionStateToContext(Context, new HttpSessionStateContainer("test", Session,
-                new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseUri, SessionStateMode.InProc, false));
+            var Context = WithSession(new HttpContext(new SimpleWorkerRequest("Default.aspx", ToQuery(Query), Output)), Session);
             HttpContext.Current = Context;
             ((IHttpHandler)new TestPage { Build = Build }).ProcessRequest(Context);
             Context.Response.Flush();
