@@ -10,8 +10,6 @@ namespace SqlServerStandIn;
 public sealed class TdsSession
 {
     const byte SqlBatch = 0x01, Rpc = 0x03, Attention = 0x06, Login7 = 0x10, PreLogin = 0x12, Reply = 0x04;
-    // Polish_CI_AS: the client writes varchar parameters in code page 1250.
-    static readonly byte[] Collation = { 0x15, 0x04, 0xD0, 0x00, 0x00 };
     static readonly Encoding Cp1250, Cp1252;
 
     static TdsSession()
@@ -26,7 +24,6 @@ public sealed class TdsSession
     readonly int _mariaPort;
     MySqlConnection _db;
     int _packetSize = 4096;
-    string _database = "master";
 
     public TdsSession(Stream stream, string mariaHost, int mariaPort)
     {
@@ -163,9 +160,8 @@ public sealed class TdsSession
             reply.Done(0x0002, 0, 0);
             return false;
         }
-        _database = database == "" ? "master" : database;
-        reply.EnvChange(1, _database, "master");
-        reply.EnvChangeBytes(7, Collation);
+        reply.EnvChange(1, database == "" ? "master" : database, "master");
+        reply.EnvChangeBytes(7, TokenWriter.Collation);
         reply.EnvChange(4, _packetSize.ToString(), _packetSize.ToString());
         reply.LoginAck();
         reply.Done(0, 0, 0);
@@ -218,17 +214,18 @@ public sealed class TdsSession
         bool failed = false;
         for (int i = 0; i < statements.Count && !failed; i++)
         {
-            bool last = i == statements.Count - 1;
+            // a batch's last DONE ends the reply; in a procedure DONEPROC does
+            ushort more = (ushort)(i == statements.Count - 1 && !inProc ? 0 : 1);
             try
             {
-                await RunStatementAsync(statements[i], parameters, reply, doneToken, (ushort)(last && !inProc ? 0 : 1));
+                await RunStatementAsync(statements[i], parameters, reply, doneToken, more);
             }
             catch (MySqlException ex)
             {
+                // the batch stops at its first error, as its last DONE
                 reply.Error(50000 + (int)ex.ErrorCode, 16, ex.Message);
-                reply.DoneToken(doneToken, (ushort)(0x0002 | (last && !inProc ? 0 : 1)), 0, 0);
+                reply.DoneToken(doneToken, (ushort)(0x0002 | (inProc ? 1 : 0)), 0, 0);
                 failed = true;
-                if (!last && !inProc) reply.Done(0x0002, 0, 0);
             }
         }
         if (statements.Count == 0 && !inProc) reply.Done(0, 0, 0);

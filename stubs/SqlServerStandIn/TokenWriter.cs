@@ -6,7 +6,10 @@ namespace SqlServerStandIn;
 
 public sealed class TokenWriter
 {
-    enum Kind { Int, BigInt, Real, Float, Bit, DateTime, Text }
+    public enum Kind { Int, BigInt, Real, Float, Bit, DateTime, Text }
+
+    // Polish_CI_AS: the client writes varchar parameters in code page 1250.
+    public static readonly byte[] Collation = { 0x15, 0x04, 0xD0, 0x00, 0x00 };
 
     readonly MemoryStream _ms = new();
     readonly BinaryWriter _w;
@@ -88,15 +91,14 @@ public sealed class TokenWriter
         return Kind.Text;
     }
 
-    public int[] ColMetadata(MySqlDataReader reader)
+    public Kind[] ColMetadata(MySqlDataReader reader)
     {
-        var kinds = new int[reader.FieldCount];
+        var kinds = new Kind[reader.FieldCount];
         _w.Write((byte)0x81);
         _w.Write((ushort)reader.FieldCount);
         for (int i = 0; i < reader.FieldCount; i++)
         {
-            Kind k = KindOf(reader, i);
-            kinds[i] = (int)k;
+            Kind k = kinds[i] = KindOf(reader, i);
             _w.Write(0);               // user type
             _w.Write((ushort)0x0001);  // nullable
             switch (k)
@@ -110,7 +112,7 @@ public sealed class TokenWriter
                 default:
                     _w.Write((byte)0xE7);
                     _w.Write((ushort)0xFFFF);
-                    _w.Write(new byte[] { 0x15, 0x04, 0xD0, 0x00, 0x00 });
+                    _w.Write(Collation);
                     break;
             }
             BVarChar(reader.GetName(i));
@@ -118,12 +120,12 @@ public sealed class TokenWriter
         return kinds;
     }
 
-    public void Row(MySqlDataReader reader, int[] kinds)
+    public void Row(MySqlDataReader reader, Kind[] kinds)
     {
         _w.Write((byte)0xD1);
         for (int i = 0; i < kinds.Length; i++)
         {
-            var k = (Kind)kinds[i];
+            Kind k = kinds[i];
             object v = reader.IsDBNull(i) ? null : reader.GetValue(i);
             if (v == null)
             {
