@@ -173,6 +173,30 @@ namespace Backend.Tests
             Assert.Equal("cell:1:0/0", Clicked);
         }
 
+        [Fact]
+        public void DataGridEditsOnlyTheClickedCellWhereEditIsAllowed()
+        {
+            Action<TestPage, HtmlForm> Grid = (Page, Form) =>
+            {
+                var DataGrid = new DataGrid { ID = "Grid", AutoGenerateColumns = false, ViewPermissions = "NURSE;NURSE;NURSE", EditPermissions = "NURSE;DOCTOR;NURSE", CurrentPermissions = "NURSE" };
+                foreach (string Name in new[] { "Imie", "Pesel", "Uwagi", "Data" })
+                    DataGrid.Columns.Add(new TemplateColumn { HeaderText = Name, ItemTemplate = new Text(Name + "!"), EditItemTemplate = new Text(Name + "?") });
+                DataGrid.ItemCellCommand += (sender, e) =>
+                {
+                    DataGrid.EditItemIndex = e.Item.ItemIndex;
+                    DataGrid.EditItemCellIndex = ((Velvodex.Web.UI.WebControls.DataGridItem)e.Item).ItemCellIndex;
+                    DataGrid.DataSource = new[] { 1, 2 };
+                    DataGrid.DataBind();
+                };
+                Form.Controls.Add(DataGrid);
+                Page.Load += delegate { if (!Page.IsPostBack) { DataGrid.DataSource = new[] { 1, 2 }; DataGrid.DataBind(); } };
+            };
+            string Html = Run(Grid, PostBack(Run(Grid), "Grid", "cell:1:0"));
+            Assert.Contains("Imie?", Html);
+            Assert.DoesNotContain("Pesel?", Html);
+            Assert.DoesNotContain("Uwagi?", Html);
+        }
+
         /// <summary>A page with a Windows control that opens one window on its first request.</summary>
         public class WindowsPage : Page
         {
@@ -182,7 +206,7 @@ namespace Backend.Tests
                 Controls.Add(Form);
                 var Windows = new Windows { ID = "Windows" };
                 Form.Controls.Add(Windows);
-                LoadComplete += delegate { if (!IsPostBack) Windows.AddWindow("~/TestWindow.ascx"); };
+                LoadComplete += delegate { if (!IsPostBack || Request["open"] != null) Windows.AddWindow("~/TestWindow.ascx"); };
                 base.OnInit(e);
             }
         }
@@ -201,16 +225,21 @@ namespace Backend.Tests
             }
         }
 
-        [Fact]
-        public void WindowsLoadAUserControlAndCloseItOnPostBack()
+        /// <summary>An ASP.NET application in a temporary folder that serves WindowsPage with TestWindow.ascx.</summary>
+        static PageHost WindowsHost()
         {
             string Root = Path.Combine(Path.GetTempPath(), "VelvoDexWindows");
             Directory.CreateDirectory(Path.Combine(Root, "bin"));
             foreach (string Dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
                 File.Copy(Dll, Path.Combine(Root, "bin", Path.GetFileName(Dll)), true);
             File.WriteAllText(Path.Combine(Root, "TestWindow.ascx"), "<%@ Control Language=\"C#\" %><p>Okno testowe</p>");
-            var Host = (PageHost)ApplicationHost.CreateApplicationHost(typeof(PageHost), "/", Root);
+            return (PageHost)ApplicationHost.CreateApplicationHost(typeof(PageHost), "/", Root);
+        }
 
+        [Fact]
+        public void WindowsLoadAUserControlAndCloseItOnPostBack()
+        {
+            var Host = WindowsHost();
             string Html = Host.Run("");
             Assert.Contains("Okno testowe", Html);
             Assert.Contains("<script>WindowStart();</script>", Html);
@@ -220,6 +249,21 @@ namespace Backend.Tests
 
             Assert.Contains("Okno testowe", Host.Run(ToQuery(PostBack(Html, "", ""))));
             Assert.DoesNotContain("Okno testowe", Host.Run(ToQuery(PostBack(Html, "Windows", Window.Groups[1].Value))));
+        }
+
+        [Fact]
+        public void WindowsCloseTheWindowClickedAndKeepTheOthers()
+        {
+            var Host = WindowsHost();
+            string Html = Host.Run(ToQuery(PostBack(Host.Run(""), "", "")) + "&open=1");
+            var Opened = Regex.Matches(Html, "id=\"(Window_[0-9]+)_Panel\"");
+            string First = Opened[0].Groups[1].Value, Second = Opened[1].Groups[1].Value;
+
+            Html = Host.Run(ToQuery(PostBack(Html, "Windows", First)));
+            Assert.DoesNotContain(First + "_Panel", Html);
+            Html = Host.Run(ToQuery(PostBack(Html, "", "")));
+            Assert.DoesNotContain(First + "_Panel", Html);
+            Assert.Contains(Second + "_Panel", Html);
         }
     }
 }

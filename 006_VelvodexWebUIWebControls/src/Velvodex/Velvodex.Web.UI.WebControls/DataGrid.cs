@@ -141,7 +141,7 @@ namespace Velvodex.Web.UI.WebControls
                         if (!IsAccess(RolesEditColumn[iColumn])) Access = false;
                     }
 
-                    if ((Access) && ((EditItemCellIndex == -1) || (EditItemCellIndex == iColumn)))
+                    if (!((Access) && ((EditItemCellIndex == -1) || (EditItemCellIndex == iColumn))))
                     {
 
                         if (((TemplateColumn)Columns[iColumn]).EditItemTemplate != null)

@@ -236,7 +236,7 @@ namespace Velvodex.Web.UI.WebControls
                      }
                 }
 
-                if (Remove) _ArrayListWindow.RemoveAt(i);
+                if (((Window)_ArrayListWindow[i]).ClientID == ClientID) _ArrayListWindow.RemoveAt(i);
 
             }
 
