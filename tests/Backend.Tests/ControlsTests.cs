@@ -10,6 +10,7 @@ using System.Web.SessionState;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
+using DataLayer.VelvoDex.IMP;
 using Velvodex.Web.UI.WebControls;
 using Xunit;
 using Button = Velvodex.Web.UI.WebControls.Button;
@@ -195,6 +196,42 @@ namespace Backend.Tests
             Assert.Contains("Imie?", Html);
             Assert.DoesNotContain("Pesel?", Html);
             Assert.DoesNotContain("Uwagi?", Html);
+        }
+
+        [Fact]
+        public void FormIsFilledFromARowAndPostedValuesAreSaved()
+        {
+            int IdProtections = new Protections(0) { Name = "Nauszniki", Type = "Douszne", SNR = 27.5f, H = 31 }.Save();
+            Action<TestPage, HtmlForm> Edit = (Page, Form) =>
+            {
+                Form.Controls.Add(new TextBox { ID = "Name" });
+                var Type = new System.Web.UI.WebControls.DropDownList { ID = "Type" };
+                Type.Items.Add("Nauszne");
+                Type.Items.Add("Douszne");
+                Form.Controls.Add(Type);
+                Form.Controls.Add(new System.Web.UI.WebControls.TextBox { ID = "SNR" });
+                Form.Controls.Add(new System.Web.UI.WebControls.TextBox { ID = "H" });
+                Page.Load += delegate
+                {
+                    var Protection = new Protections(IdProtections);
+                    if (!Page.IsPostBack) Protection.FillForm(Form);
+                    else { Protection.FillObject(Form); Protection.Save(); }
+                };
+            };
+            string Html = Run(Edit);
+            Assert.Contains("value=\"Nauszniki\"", Html);
+            Assert.Contains("<option selected=\"selected\" value=\"Douszne\">", Html);
+            Assert.Contains("value=\"27,5\"", Html);
+            Assert.Contains("value=\"31\"", Html);
+
+            var Values = PostBack(Html, "", "");
+            Values["Name"] = "Wkładki";
+            Values["Type"] = "Nauszne";
+            Values["SNR"] = "abc";
+            Values["H"] = "29,5";
+            Run(Edit, Values);
+            var Saved = new Protections(IdProtections);
+            Assert.Equal(("Wkładki", "Nauszne", 27.5f, 29.5f), (Saved.Name, Saved.Type, Saved.SNR, Saved.H));
         }
 
         /// <summary>A page with a Windows control that opens one window on its first request.</summary>
