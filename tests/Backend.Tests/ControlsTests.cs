@@ -234,7 +234,7 @@ namespace Backend.Tests
             Assert.Equal(("Wkładki", "Nauszne", 27.5f, 29.5f), (Saved.Name, Saved.Type, Saved.SNR, Saved.H));
         }
 
-        /// <summary>A page with a Windows control that opens one window on its first request.</summary>
+        /// <summary>A page with a Windows control that opens a window on its first request and on a post-back whose query holds "open".</summary>
         public class WindowsPage : Page
         {
             protected override void OnInit(EventArgs e)
