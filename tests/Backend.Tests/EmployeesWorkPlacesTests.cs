@@ -36,6 +36,8 @@ namespace Backend.Tests
             Assert.Equal(D(2020, 12, 31), new EmployeesWorkPlaces(First.IdEmployeesWorkPlaces).WorkDateTo);
             Assert.Equal(DateTime.MinValue, new EmployeesWorkPlaces(Third.IdEmployeesWorkPlaces).WorkDateTo);
             Assert.Equal(2, EmployeesWorkPlaces.GetEmployeesWorkPlaces(Employee.IdEmployees, DateTime.MinValue, DateTime.MinValue).Count);
+            new EmployeesWorkPlaces(Third.IdEmployeesWorkPlaces).Delete();
+            Assert.Equal(DateTime.MinValue, new EmployeesWorkPlaces(First.IdEmployeesWorkPlaces).WorkDateTo);
         }
     }
 }

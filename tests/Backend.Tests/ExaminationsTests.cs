@@ -46,6 +46,10 @@ namespace Backend.Tests
             Assert.Equal(DateTime.Today, AudiogramsBase.GetAudiogramsBase(IdFirstAudiogram).Single().DateTo.Date);
             Assert.Equal(Audiogram.IdAudiograms, AudiogramsBase.GetAudiogramsBase(Employee.IdEmployees, D(2021, 7, 1)).Audiogram.IdAudiograms);
             Assert.Equal(IdFirstAudiogram, AudiogramsBase.GetAudiogramsBase(Employee.IdEmployees, D(2020, 1, 1)).IdAudiograms);
+            var Open = AudiogramsBase.GetAudiogramsBase(Audiogram.IdAudiograms).Single();
+            Open.DateFrom = D(2021, 7, 1);
+            Open.Save();
+            Assert.Equal(D(2021, 7, 1), AudiogramsBase.GetAudiogramsBase(Audiogram.IdAudiograms).Single().DateFrom);
 
             Assert.Equal("", new EmployeesExaminations(Second.IdEmployeesExaminations).Delete());
             Assert.Equal(0, Audiograms.GetItem(Second.IdEmployeesExaminations).IdAudiograms);
@@ -56,6 +60,7 @@ namespace Backend.Tests
         public void LastAudiogramIsTheLastExaminationsAudiogram()
         {
             var Employee = NewEmployee();
+            Assert.Equal(0, Audiograms.LastAudiogram(Employee.IdEmployees).IdAudiograms);
             Examine(Employee.IdEmployees, D(2018, 5, 1), 15);
             Examine(Employee.IdEmployees, D(2022, 5, 1), 40);
             Assert.Equal(40, Audiograms.LastAudiogram(Employee.IdEmployees).L4kHz);

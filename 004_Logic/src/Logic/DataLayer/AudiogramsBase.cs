@@ -82,8 +82,9 @@ namespace DataLayer.VelvoDex.IMP {
          }
 
          DbSQL DbSQL2 = new DbSQL();
-         DbSQL2.Query = "SELECT IdAudiogramsBase FROM AudiogramsBase WHERE IdAudiograms=@IdAudiograms AND DateTo IS NULL";
+         DbSQL2.Query = "SELECT IdAudiogramsBase FROM AudiogramsBase WHERE IdAudiograms=@IdAudiograms AND DateTo IS NULL AND IdAudiogramsBase<>@IdAudiogramsBase";
          DbSQL2.QueryValuesAdd("IdAudiograms", IdAudiograms.ToString());
+         DbSQL2.QueryValuesAdd("IdAudiogramsBase", IdAudiogramsBase);
          if (DbSQL2.SQLRESULT("IdAudiogramsBase") == "") {
             if (IsNew) return Insert();
             else return Update();

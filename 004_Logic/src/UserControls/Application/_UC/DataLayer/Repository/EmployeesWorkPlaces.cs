@@ -166,7 +166,7 @@ namespace DataLayer.VelvoDex.IMP
       {
         foreach (DataRow DR in DS.Tables[0].Rows)
         {
-          Query = "UPDATE EmployeesWorkPlaces SET WorkDateTo=@WorkDateTo WHERE IdEmployeesWorkPlaces=@IdEmployeesWorkPlaces AND WorkDateFrom<=@WorkDateTo ";
+          Query = "UPDATE EmployeesWorkPlaces SET WorkDateTo=@WorkDateTo WHERE IdEmployeesWorkPlaces=@IdEmployeesWorkPlaces AND (WorkDateFrom<=@WorkDateTo OR @WorkDateTo IS NULL) ";
           QueryValues.Clear();
           if (H == "") QueryValues.Add("WorkDateTo", DBNull.Value);
           else QueryValues.Add("WorkDateTo", Convert.ToDateTime(H).AddDays(-1));

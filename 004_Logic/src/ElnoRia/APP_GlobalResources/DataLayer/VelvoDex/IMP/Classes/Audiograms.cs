@@ -288,7 +288,10 @@ namespace DataLayer.VelvoDex.IMP
             DbSQL db = new DbSQL();
             db.Query = "SELECT IdAudiograms FROM Audiograms WHERE IdEmployeesExaminations=(SELECT TOP 1 IdEmployeesExaminations FROM EmployeesExaminations WHERE IdEmployees=@IdEmployees ORDER BY EmployeesExaminations.IDEmployeesExaminations DESC)";
             db.QueryValuesAdd("IdEmployees", IdEmployees);
-            return new Audiograms(Int32.Parse(db.SQLRESULT("IdAudiograms")));
+            Int32 IdAudiograms = 0;
+            if (!Int32.TryParse(db.SQLRESULT("IdAudiograms"), out IdAudiograms))
+                return new Audiograms();
+            return new Audiograms(IdAudiograms);
         }
 
         /// <summary>
