@@ -49,6 +49,12 @@ namespace Backend.Tests
             Assert.Equal(95f, new LEx8h(ExposedEmployee(95, true), DateTime.MinValue, D(2020, 1, 1), true).LEx8hValue, 3);
             Assert.Equal(95f, new LEx8h(ExposedEmployee(95, false), DateTime.MinValue, D(2020, 1, 1), false).LEx8hValue, 3);
             Assert.Equal(0f, new LEx8h(ExposedEmployee(95, false), D(1990, 1, 1), D(1999, 1, 1), false).LEx8hValue);
+
+            int IdEmployees = ExposedEmployee(95, false);
+            var Later = new WorkPlacesDates { IdWorkPlaces = new Employees(IdEmployees).GetEmployeesWorkPlaces(D(2001, 1, 1)).IdWorkPlaces, CheckDateFrom = D(2010, 4, 1) };
+            Later.Save();
+            new WorkPlacesParams { IdWorkPlacesDates = Later.IdWorkPlacesDates, IdFactors = WorkPlacesTests.FactorId("FIZYCZNY-HAŁAS"), LEx8h = 85 }.Save();
+            Assert.Equal(85f, new LEx8h(IdEmployees, D(2010, 6, 1), D(2020, 1, 1), true).LEx8hValue, 3);
         }
 
         [Fact]
@@ -79,6 +85,7 @@ namespace Backend.Tests
             var f = FactorskHz.Find(4);
             Assert.Equal(23.01f, new NIPTS(95, 20, f, 0.5f).NIPTSValue, 2);
             Assert.Equal(14.94f, new NIPTS(95, 5, f, 0.5f).NIPTSValue, 2);
+            Assert.Equal(20.31f, new NIPTS(95, 5, f, 0.9f).NIPTSValue, 2);
             Assert.Equal(31.58f, new NIPTS(95, 20, f, 0.9f).NIPTSValue, 2);
             Assert.Equal(16.14f, new NIPTS(95, 20, f, 0.1f).NIPTSValue, 2);
             Assert.Equal(0f, new NIPTS(70, 20, f, 0.9f).NIPTSValue);

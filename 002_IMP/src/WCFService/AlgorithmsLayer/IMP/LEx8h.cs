@@ -62,7 +62,7 @@ namespace AlgorithmsLayer.VelvoDex.IMP
                             if (DateTime.Compare(DateTo, DateFinish) > 0 && DateFinish != DateTime.MinValue)
                                 DateTo = DateFinish;
 
-                            diff = DateTools.Years(DateFrom, DateTo);
+                            diff = Math.Max(0, DateTools.Years(DateFrom, DateTo));
                             LEx8hValue = workPlacesParam.LEx8h;
 
                             if (!IsStandard) //LEx8h przedstawić w postaci zobiektywizowanej
