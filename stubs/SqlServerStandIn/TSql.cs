@@ -111,6 +111,7 @@ public static class TSql
         ["table_constraints"] = "(SELECT * FROM information_schema.`TABLE_CONSTRAINTS` WHERE TABLE_SCHEMA=DATABASE())",
         ["databases"] = "(SELECT SCHEMA_NAME AS name FROM information_schema.`SCHEMATA`)",
         ["server_principals"] = "(SELECT DISTINCT `User` AS name FROM mysql.`user`)",
+        ["database_principals"] = "(SELECT DISTINCT `User` AS name FROM mysql.`db` WHERE `Db`=DATABASE())",
     };
 
     static readonly HashSet<string> Clauses = new(StringComparer.OrdinalIgnoreCase) { "WHERE", "ORDER", "GROUP", "INNER", "LEFT", "RIGHT", "JOIN", "ON", "UNION" };
@@ -136,6 +137,7 @@ public static class TSql
                 int c = Close(t, n);
                 return Replace(t, i, c, "(SELECT AUTO_INCREMENT-1 FROM information_schema.`TABLES` WHERE TABLE_SCHEMA=DATABASE() AND TABLE_NAME=" + Args(t, n, c)[0] + ")");
             }
+            if (call && word == "SCOPE_IDENTITY") return Replace(t, i, Close(t, n), "LAST_INSERT_ID()");
             if (call && word == "DATEDIFF")
             {
                 int c = Close(t, n);
@@ -241,6 +243,8 @@ public static class TSql
             sql = $"CREATE USER '{Name(m.Groups[1].Value)}'@'%' IDENTIFIED BY '{m.Groups[2].Value}'";
         else if ((m = Regex.Match(sql, @"^\s*DROP\s+LOGIN\s+(\S+)\s*$", RegexOptions.IgnoreCase)).Success)
             sql = $"DROP USER '{Name(m.Groups[1].Value)}'@'%'";
+        else if ((m = Regex.Match(sql, @"^\s*DROP\s+USER\s+(\S+)\s*$", RegexOptions.IgnoreCase)).Success)
+            sql = $"REVOKE ALL PRIVILEGES ON * FROM '{Name(m.Groups[1].Value)}'@'%'";
         else if ((m = Regex.Match(sql, @"^\s*CREATE\s+USER\s+(\S+)\s+FOR\s+LOGIN\s+(\S+)\s*$", RegexOptions.IgnoreCase)).Success)
             sql = $"GRANT USAGE ON * TO '{Name(m.Groups[2].Value)}'@'%'";
         else if ((m = Regex.Match(sql, @"^\s*EXEC(?:UTE)?\s+sp_addrolemember\s+N?'([^']*)'\s*,\s*N?'((?:[^']|'')*)'\s*$", RegexOptions.IgnoreCase)).Success)

@@ -32,7 +32,7 @@ namespace Backend.Tests
             AppDomain.CurrentDomain.SetData(".appId", "Backend.Tests");
         }
 
-        static string Setting(string name, string value) => Environment.GetEnvironmentVariable(name) ?? value;
+        protected static string Setting(string name, string value) => Environment.GetEnvironmentVariable(name) ?? value;
 
         /// <summary>Runs USLClinet as the README does and returns what it printed.</summary>
         protected static string Install(string database)

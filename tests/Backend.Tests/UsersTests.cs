@@ -21,6 +21,8 @@ namespace Backend.Tests
             Assert.Equal(0, new Users("jlekarski", "inne").IdUsers);
             Assert.Equal(new[] { "Jan Lekarski" }, Users.GetUsers("DOCTOR").Select(u => u.Name_SecondName).ToArray());
             Assert.Contains(Permissions.GetPermissions(), p => p.Type == "DOCTOR");
+            Assert.Equal("", new Users { IdUsers = User.IdUsers }.Delete());
+            Assert.Equal(0, new Users(User.IdUsers).IdUsers);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using System.Collections;
 using System.Data;
+using System.Globalization;
 
 namespace ConnectionLayer.VelvoDex
 {
@@ -44,11 +45,9 @@ namespace ConnectionLayer.VelvoDex
             ColumnsStr = ColumnsStr.Substring(0, ColumnsStr.Length - 1);
             ValuesStr = ValuesStr.Substring(0, ValuesStr.Length - 1);
 
-            this.Query = "INSERT INTO " + this.GetType().Name + "(" + ColumnsStr + ") VALUES (" + ValuesStr + ")";
+            this.Query = "INSERT INTO " + this.GetType().Name + "(" + ColumnsStr + ") VALUES (" + ValuesStr + "); SELECT SCOPE_IDENTITY() IDENT";
 
-            SQLNON();
-
-            return Convert.ToInt32(SQLRESULT("SELECT IDENT_CURRENT('" + this.GetType().Name + "') IDENT", "IDENT"));
+            return Convert.ToInt32(SQLRESULT("IDENT"));
         }
 
 
@@ -233,7 +232,7 @@ namespace ConnectionLayer.VelvoDex
                             if (((DataRow["CONSTRAINT_TYPE"].ToString() == "PRIMARY KEY") || (DataRow["CONSTRAINT_TYPE"].ToString() == "FOREIGN KEY")) && (PropertyValue == "0"))
                                 continue;
 
-                            WhereStr += this.GetType().Name + "." + DataRow["COLUMN_NAME"].ToString() + "=" + Convert.ToDouble(PropertyValue) + " AND ";
+                            WhereStr += this.GetType().Name + "." + DataRow["COLUMN_NAME"].ToString() + "=" + Convert.ToDouble(PropertyValue).ToString(CultureInfo.InvariantCulture) + " AND ";
                         }
                         else
                             WhereStr += (this.GetType().Name + "." + DataRow["COLUMN_NAME"].ToString() + " LIKE '%" +
@@ -249,12 +248,12 @@ namespace ConnectionLayer.VelvoDex
             return WhereStr;
         }
 
-        private static Hashtable Dictionary = new Hashtable();
+        private static Hashtable Dictionary = Hashtable.Synchronized(new Hashtable());
         
         private void FillDictionary(string TableName)
         {
             if(!Dictionary.ContainsKey(TableName))
-                Dictionary.Add(TableName, SQLDST("SELECT * FROM " + TableName));
+                Dictionary[TableName] = SQLDST("SELECT * FROM " + TableName);
         }
 
         private void UpdateDictionary(string TableName)

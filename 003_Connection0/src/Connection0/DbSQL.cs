@@ -12,10 +12,12 @@ namespace ConnectionLayer.VelvoDex
         {
             if (DBTypes == null)
             {
-                DBTypes = new Hashtable();
+                Hashtable Types = new Hashtable();
 
-                DBTypes.Add("int", SqlDbType.Int);
-                DBTypes.Add("varchar", SqlDbType.VarChar);
+                Types.Add("int", SqlDbType.Int);
+                Types.Add("varchar", SqlDbType.VarChar);
+                Types.Add("datetime", SqlDbType.DateTime);
+                DBTypes = Types;
             }
 
             QueryTypes = SQLDST("SELECT C.DATA_TYPE, C.COLUMN_NAME, TC.CONSTRAINT_TYPE, C.TABLE_NAME, C.CHARACTER_SET_NAME FROM information_schema.columns C LEFT JOIN INFORMATION_SCHEMA.KEY_COLUMN_USAGE KCU ON KCU.Table_Name=C.Table_Name AND KCU.COLUMN_NAME=C.COLUMN_NAME LEFT JOIN INFORMATION_SCHEMA.TABLE_CONSTRAINTS TC ON TC.Table_Name=C.Table_Name AND KCU.CONSTRAINT_NAME=TC.CONSTRAINT_NAME WHERE C.Table_Name='" + this.GetType().Name + "'");
@@ -27,9 +29,12 @@ namespace ConnectionLayer.VelvoDex
             SqlCommand Cmd = DbCommand.GetCommand(Query, Conn);
 
             Conn.Open();
-            FillCommand(Cmd);
-            Cmd.ExecuteNonQuery();
-            Conn.Close();
+            try
+            {
+                FillCommand(Cmd);
+                Cmd.ExecuteNonQuery();
+            }
+            finally { Conn.Close(); }
         }
 
         public SqlDataReader SQL()
@@ -75,7 +80,8 @@ namespace ConnectionLayer.VelvoDex
                 DataRow DataRow = QueryTypes.Tables[0].Select("COLUMN_NAME='" + key + "'")[0];
                 
                 DbParameter.Value = QueryValues[key].ToString();
-                DbParameter.SqlDbType = (SqlDbType)DBTypes[DataRow["DATA_TYPE"].ToString()];
+                if (DBTypes[DataRow["DATA_TYPE"].ToString()] != null)
+                    DbParameter.SqlDbType = (SqlDbType)DBTypes[DataRow["DATA_TYPE"].ToString()];
 
                 cmd.Parameters.Add(DbParameter);
             }
@@ -86,17 +92,19 @@ namespace ConnectionLayer.VelvoDex
             SqlConnection Conn = DbConnection.GetConnection();
 
             Conn.Open();
+            try
+            {
+                SqlCommand Cmd = DbCommand.GetCommand(Query, Conn);
 
-            SqlCommand Cmd = DbCommand.GetCommand(Query, Conn);
+                FillCommand(Cmd);
 
-            FillCommand(Cmd);
+                SqlDataAdapter Adapter = new SqlDataAdapter(Cmd);
 
-            SqlDataAdapter Adapter = new SqlDataAdapter(Cmd);
-
-            DataSet DataSet = new DataSet();
-            Adapter.Fill(DataSet, "0");
-            Conn.Close();
-            return DataSet;
+                DataSet DataSet = new DataSet();
+                Adapter.Fill(DataSet, "0");
+                return DataSet;
+            }
+            finally { Conn.Close(); }
         }
 
         public SqlDataReader SQL(string query, params string[] param)
@@ -147,8 +155,8 @@ namespace ConnectionLayer.VelvoDex
             SqlDataAdapter Adapter = new SqlDataAdapter(Cmd);
 
             DataSet DataSet = new DataSet();
-            Adapter.Fill(DataSet, "0");
-            Conn.Close();
+            try { Adapter.Fill(DataSet, "0"); }
+            finally { Conn.Close(); }
 
             return DataSet;
         }
@@ -167,35 +175,39 @@ namespace ConnectionLayer.VelvoDex
                     Cmd.Parameters.Add("@p" + (i + 1), param[i].ToString());
             }
 
-            Cmd.ExecuteNonQuery();
-            Conn.Close();
+            try { Cmd.ExecuteNonQuery(); }
+            finally { Conn.Close(); }
         }
 
         public void SQLNON(string query, Hashtable Hashtable)
         {
             SqlConnection Conn = DbConnection.GetConnection();
             Conn.Open();
-            SqlCommand Cmd = DbCommand.GetCommand(query, Conn);
-
-            foreach (string key in Hashtable.Keys)
+            try
             {
-                SqlParameter DbParameter = new SqlParameter();
+                SqlCommand Cmd = DbCommand.GetCommand(query, Conn);
 
-				if ((Hashtable[key].ToString() == "") || (Hashtable[key].ToString() == "null"))
-                    Cmd.Parameters.Add(key, DBNull.Value);
-                else
+                foreach (string key in Hashtable.Keys)
                 {
-                    DbParameter.ParameterName = key;
-                    DbParameter.Value = Hashtable[key].ToString();
-                    DataRow DataRow = QueryTypes.Tables[0].Select("COLUMN_NAME='" + key + "'")[0];
-                    DbParameter.SqlDbType = (SqlDbType)DBTypes[DataRow["DATA_TYPE"].ToString()];
-                
-                    Cmd.Parameters.Add(DbParameter);
-                }
-            }
+                    SqlParameter DbParameter = new SqlParameter();
 
-            Cmd.ExecuteNonQuery();
-            Conn.Close();
+                    if ((Hashtable[key].ToString() == "") || (Hashtable[key].ToString() == "null"))
+                        Cmd.Parameters.Add(key, DBNull.Value);
+                    else
+                    {
+                        DbParameter.ParameterName = key;
+                        DbParameter.Value = Hashtable[key].ToString();
+                        DataRow DataRow = QueryTypes.Tables[0].Select("COLUMN_NAME='" + key + "'")[0];
+                        if (DBTypes[DataRow["DATA_TYPE"].ToString()] != null)
+                            DbParameter.SqlDbType = (SqlDbType)DBTypes[DataRow["DATA_TYPE"].ToString()];
+
+                        Cmd.Parameters.Add(DbParameter);
+                    }
+                }
+
+                Cmd.ExecuteNonQuery();
+            }
+            finally { Conn.Close(); }
         }
 
         public string SQLRESULT(string query, string columnName, params string[] param)

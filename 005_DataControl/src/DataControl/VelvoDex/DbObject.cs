@@ -78,9 +78,8 @@ namespace DbLayer.VelvoDex
 
             Columns = Columns.Substring(0, Columns.Length - 1);
             Prams = Prams.Substring(0, Prams.Length - 1);
-            this.Query = "INSERT INTO "+GetType().Name+"(" + Columns + ") VALUES (" + Prams + ")";
-            this.SQLNON();
-            return Convert.ToInt32(this.SQLRESULT("SELECT IDENT_CURRENT(@p1) IDENT", "IDENT", GetType().Name));
+            this.Query = "INSERT INTO "+GetType().Name+"(" + Columns + ") VALUES (" + Prams + "); SELECT SCOPE_IDENTITY() IDENT";
+            return Convert.ToInt32(this.SQLRESULT("IDENT"));
         }
         protected void DbUpdate()
         {
@@ -259,7 +258,7 @@ namespace DbLayer.VelvoDex
                 PropertyInfo _PropertyInfo = this.GetType().GetProperty(Column);
                 if (_PropertyInfo != null)
                 {
-                    string value = _PropertyInfo.GetValue(this, null).ToString();
+                    string value = Convert.ToString(_PropertyInfo.GetValue(this, null));
 
                     if (_PropertyInfo.PropertyType.FullName.IndexOf("VelvoDex") != -1)
                     { }
@@ -331,12 +330,14 @@ namespace DbLayer.VelvoDex
                 }
                 else if (GetType().GetProperty(PropertyName).PropertyType.Name == "Sex")
                 {
-		     GetType().GetProperty(PropertyName).SetValue(this, Convert.ToInt32(PropertyValue), null);
+                    if (PropertyValue != "")
+                        GetType().GetProperty(PropertyName).SetValue(this, Convert.ToInt32(PropertyValue), null);
                 }
                 else
                 {
-                    if (PropertyValue != "")
-                        GetType().GetProperty(PropertyName).SetValue(this, Convert.ToInt32(PropertyValue), null);
+                    int tmpI;
+                    if (PropertyValue != "" && int.TryParse(PropertyValue, out tmpI))
+                        GetType().GetProperty(PropertyName).SetValue(this, tmpI, null);
                 }
             }
 

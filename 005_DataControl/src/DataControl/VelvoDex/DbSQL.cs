@@ -40,16 +40,17 @@ namespace DbLayer.VelvoDex {
         {
             if (DBTypes == null)
             {
-                DBTypes = new Hashtable();
-                DBTypes.Add("int", SqlDbType.Int);
-                DBTypes.Add("tinyint", SqlDbType.TinyInt);
-                DBTypes.Add("float", SqlDbType.Float);
-                DBTypes.Add("varchar", SqlDbType.VarChar);
-                DBTypes.Add("nvarchar", SqlDbType.NVarChar);
-                DBTypes.Add("date", SqlDbType.Date);
-                DBTypes.Add("datetime", SqlDbType.DateTime);
-                DBTypes.Add("smalldatetime", SqlDbType.SmallDateTime);
-                DBTypes.Add("bit", SqlDbType.Bit);
+                Hashtable Types = new Hashtable();
+                Types.Add("int", SqlDbType.Int);
+                Types.Add("tinyint", SqlDbType.TinyInt);
+                Types.Add("float", SqlDbType.Float);
+                Types.Add("varchar", SqlDbType.VarChar);
+                Types.Add("nvarchar", SqlDbType.NVarChar);
+                Types.Add("date", SqlDbType.Date);
+                Types.Add("datetime", SqlDbType.DateTime);
+                Types.Add("smalldatetime", SqlDbType.SmallDateTime);
+                Types.Add("bit", SqlDbType.Bit);
+                DBTypes = Types;
             }
             if (QueryTypes == null && this.GetType().Name != "DbSQL")
                 QueryTypes = SQLDST("SELECT C.DATA_TYPE, C.COLUMN_NAME, TC.CONSTRAINT_TYPE, C.TABLE_NAME, C.CHARACTER_SET_NAME" +
@@ -134,7 +135,8 @@ namespace DbLayer.VelvoDex {
                         _param.Value = QueryValues[Key];
                     if (QueryTypes != null)
                         if (QueryTypes.Tables[0].Select("COLUMN_NAME='" + Key + "'").Length > 0)
-                            _param.SqlDbType = (System.Data.SqlDbType)DBTypes[QueryTypes.Tables[0].Select("COLUMN_NAME='" + Key + "'")[0]["DATA_TYPE"].ToString()];
+                            if (DBTypes[QueryTypes.Tables[0].Select("COLUMN_NAME='" + Key + "'")[0]["DATA_TYPE"].ToString()] != null)
+                                _param.SqlDbType = (System.Data.SqlDbType)DBTypes[QueryTypes.Tables[0].Select("COLUMN_NAME='" + Key + "'")[0]["DATA_TYPE"].ToString()];
                     if (_param.SqlDbType == SqlDbType.Float)
                         _param.Value = _param.Value.ToString().Replace('.', ',');
                     cmd.Parameters.Add(_param);
@@ -258,14 +260,16 @@ namespace DbLayer.VelvoDex {
             foreach (string Key in Hashtable.Keys)
             {
                 SqlParameter _param = new SqlParameter();
-                if (Hashtable[Key].ToString() == "" || Hashtable[Key].ToString() == "null")
+                if (Hashtable[Key] == null || Hashtable[Key].ToString() == "" || Hashtable[Key].ToString() == "null")
                     cmd.Parameters.Add(Key, DBNull.Value);
                 else
                 {
                     _param.ParameterName = Key;
                     _param.Value = Hashtable[Key].ToString();
                     if (QueryTypes != null)
-                        _param.SqlDbType = (System.Data.SqlDbType)DBTypes[QueryTypes.Tables[0].Select("COLUMN_NAME='" + Key + "'")[0]["DATA_TYPE"].ToString()];
+                        if (QueryTypes.Tables[0].Select("COLUMN_NAME='" + Key + "'").Length > 0)
+                            if (DBTypes[QueryTypes.Tables[0].Select("COLUMN_NAME='" + Key + "'")[0]["DATA_TYPE"].ToString()] != null)
+                                _param.SqlDbType = (System.Data.SqlDbType)DBTypes[QueryTypes.Tables[0].Select("COLUMN_NAME='" + Key + "'")[0]["DATA_TYPE"].ToString()];
                     cmd.Parameters.Add(_param);
                 }
             }

@@ -46,7 +46,7 @@ namespace DbLayer.VelvoDex
 
 		public string CreateUser()
 		{
-			Query = "IF  EXISTS (SELECT * FROM sys.server_principals WHERE name = N'" + Literal(_User) + "') DROP LOGIN [ProgramOchronySluchu2]";
+			Query = "IF  EXISTS (SELECT * FROM sys.database_principals WHERE name = N'" + Literal(_User) + "') DROP USER [" + Identifier(_User) + "]";
 			SQLNON(DbConnection.GetConnection(_Server, _Database, _UserAdmin, _PassAdmin));
 			Query = "CREATE USER [" + Identifier(_User) + "] FOR LOGIN [" + Identifier(_User) + "]";
 			return SQLNON(DbConnection.GetConnection(_Server, _Database, _UserAdmin, _PassAdmin));
