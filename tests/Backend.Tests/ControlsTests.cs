@@ -129,6 +129,11 @@ namespace Backend.Tests
                 Form.Controls.Add(new ImageButton { ID = "Remove", Permissions = Permissions, AccessCode = AccessCode, Message = "Usunąć?", OnClientClick = "mark()" }));
             Assert.DoesNotContain("id=\"Remove\"", Image("DOCTOR,NURSE", "ADMIN"));
             Assert.Contains("if (confirm(&#39;Usunąć?&#39;)) {mark(); return true; }", Image("DOCTOR,NURSE", "NURSE"));
+            Assert.Contains("id=\"Remove\"", Image("doctor,nurse", "NURSE"));
+            Assert.DoesNotContain("id=\"Remove\"", Image("DOCTOR,NURSE", "DOC"));
+
+            Action<TestPage, HtmlForm> Confirmed = (Page, Form) => Form.Controls.Add(new ImageButton { ID = "Remove", Message = "Usunąć?", OnClientClick = "mark()" });
+            Assert.Contains("{mark(); return true; }", Run(Confirmed, PostBack(Run(Confirmed), "", "")));
         }
 
         [Fact]
@@ -155,10 +160,10 @@ namespace Backend.Tests
         [Fact]
         public void DataGridHidesColumnsWithoutViewPermissionAndRaisesItemCellCommand()
         {
-            string Clicked = null;
+            string Clicked = null, Current = "NURSE";
             Action<TestPage, HtmlForm> Grid = (Page, Form) =>
             {
-                var DataGrid = new DataGrid { ID = "Grid", AutoGenerateColumns = false, ViewPermissions = "NURSE,DOCTOR;DOCTOR;NURSE", EditPermissions = "NURSE;NURSE", CurrentPermissions = "NURSE" };
+                var DataGrid = new DataGrid { ID = "Grid", AutoGenerateColumns = false, ViewPermissions = "NURSE,DOCTOR;DOCTOR,;NURSE", EditPermissions = "NURSE;NURSE", CurrentPermissions = Current };
                 foreach (string Name in new[] { "Imie", "Pesel", "Uwagi" })
                     DataGrid.Columns.Add(new TemplateColumn { HeaderText = Name, ItemTemplate = new Text(Name + "!"), EditItemTemplate = new Text("edit") });
                 DataGrid.ItemCellCommand += (sender, e) => Clicked = e.CommandArgument + "/" + ((Velvodex.Web.UI.WebControls.DataGridItem)e.Item).ItemCellIndex;
@@ -172,6 +177,20 @@ namespace Backend.Tests
 
             Run(Grid, PostBack(Html, "Grid", "cell:1:0"));
             Assert.Equal("cell:1:0/0", Clicked);
+
+            Current = "NURSE,";
+            Assert.DoesNotContain("Pesel!", Run(Grid));
+            Current = "DOC";
+            Assert.DoesNotContain("Pesel!", Run(Grid));
+            Assert.Contains(">Stół<", Run((Page, Form) =>
+            {
+                var Bound = new DataGrid { ID = "Bound", AutoGenerateColumns = true };
+                Bound.Columns.Add(new BoundColumn { DataField = "Name" });
+                Bound.ItemCellCommand += delegate { };
+                Form.Controls.Add(Bound);
+                Bound.DataSource = new[] { new { Name = "Stół", Amount = 2 } };
+                Bound.DataBind();
+            }));
         }
 
         [Fact]
@@ -232,6 +251,12 @@ namespace Backend.Tests
             Run(Edit, Values);
             var Saved = new Protections(IdProtections);
             Assert.Equal(("Wkładki", "Nauszne", 27.5f, 29.5f), (Saved.Name, Saved.Type, Saved.SNR, Saved.H));
+
+            var Unchosen = new Page();
+            Unchosen.Controls.Add(new RadioButtonList { ID = "Sex" });
+            var Employee = new Employees { Sex = Sex.Woman };
+            Employee.FillObject(Unchosen);
+            Assert.Equal(Sex.Woman, Employee.Sex);
         }
 
         /// <summary>A page with a Windows control that opens a window on its first request and on a post-back whose query holds "open".</summary>

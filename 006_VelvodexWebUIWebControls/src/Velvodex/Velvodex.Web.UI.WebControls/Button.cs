@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
@@ -24,7 +25,7 @@ namespace Velvodex.Web.UI.WebControls
             }
 
             if (_Message != "")
-                s = s + " if (confirm('" + _Message + "')) return true; else {this.style.visibility='visible'; return false;} ";
+                s = s + " if (confirm('" + HttpUtility.JavaScriptStringEncode(_Message) + "')) return true; else {this.style.visibility='visible'; return false;} ";
 
             Attributes.Add("onclick", s );
 

@@ -101,7 +101,7 @@ namespace Velvodex.Web.UI.WebControls
 
             foreach (string Role in Roles)
             {
-                if (Permissions.ToUpper().IndexOf(Role) >= 0) return true;
+                if (Role != "" && Array.IndexOf(Permissions.ToUpper().Split(SeparatorPermissions), Role) >= 0) return true;
             }
 
             return false;
@@ -144,7 +144,7 @@ namespace Velvodex.Web.UI.WebControls
                     if (!((Access) && ((EditItemCellIndex == -1) || (EditItemCellIndex == iColumn))))
                     {
 
-                        if (((TemplateColumn)Columns[iColumn]).EditItemTemplate != null)
+                        if (Columns.Count > iColumn && Columns[iColumn] is TemplateColumn && ((TemplateColumn)Columns[iColumn]).EditItemTemplate != null)
                         {
                             foreach (Control Control in e.Item.Cells[iColumn].Controls)
                             {
@@ -158,7 +158,7 @@ namespace Velvodex.Web.UI.WebControls
                     }
                 }
 
-                if ((((TemplateColumn)Columns[iColumn]).EditItemTemplate != null) && (ItemCellCommand != null) && ((e.Item.ItemIndex != EditItemIndex) || (((e.Item.ItemIndex == EditItemIndex) && (EditItemCellIndex != iColumn)) && (EditItemCellIndex != -1))))
+                if ((Columns.Count > iColumn && Columns[iColumn] is TemplateColumn && ((TemplateColumn)Columns[iColumn]).EditItemTemplate != null) && (ItemCellCommand != null) && ((e.Item.ItemIndex != EditItemIndex) || (((e.Item.ItemIndex == EditItemIndex) && (EditItemCellIndex != iColumn)) && (EditItemCellIndex != -1))))
                 {
 
                     Access = true;

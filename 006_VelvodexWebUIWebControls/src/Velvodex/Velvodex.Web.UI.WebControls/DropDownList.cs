@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
@@ -16,7 +17,7 @@ namespace Velvodex.Web.UI.WebControls
 	    {
 	        set
 	        {
-	            Attributes.Add("onChange", "if (confirm('" + value + "')==false) {this.selectedIndex=0; return false;}");
+	            Attributes.Add("onChange", "if (confirm('" + HttpUtility.JavaScriptStringEncode(value) + "')==false) {this.selectedIndex=0; return false;}");
 	        }
 	    } 
     }

@@ -21,14 +21,15 @@ namespace Velvodex.Web.UI.WebControls
             {
                 foreach (string x in _AccessCode)
                 {
-                    if (("," + _Permissions + ",").IndexOf(x) >= 0) this.Visible = true;
+                    if (("," + _Permissions.Replace(" ", "").ToUpper() + ",").IndexOf("," + x + ",") >= 0) this.Visible = true;
                 }
             }
 
             if (Message != "")
             {
-                s = s + " if (confirm('" + Message + "')) {" + OnClientClick + ((OnClientClick != "") ? ";" : "") + " return true; } else {this.style.visibility='visible'; return false;}";
+                s = s + " if (confirm('" + HttpUtility.JavaScriptStringEncode(Message) + "')) {" + OnClientClick + ((OnClientClick != "") ? ";" : "") + " return true; } else {this.style.visibility='visible'; return false;}";
                 OnClientClick = "";
+                ViewState.SetItemDirty("OnClientClick", false);
             }
 
             Attributes.Add("onclick", s);

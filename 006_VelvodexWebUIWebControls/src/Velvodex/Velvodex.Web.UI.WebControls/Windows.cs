@@ -33,6 +33,7 @@ namespace Velvodex.Web.UI.WebControls
             while ((NewName == "") || (!IsUnique))
             {
                 NewName = "Window_" + oRandom.Next();
+                IsUnique = true;
                 foreach (Window Window in _ArrayListWindow) { if (Window.Id == NewName) IsUnique = false; }
             }
 
@@ -149,7 +150,7 @@ namespace Velvodex.Web.UI.WebControls
 
 
             Image.Attributes.Add("onclick", "this.parentNode.style.visibility='hidden';" + Page.ClientScript.GetPostBackEventReference(this, Panel.ClientID.Substring(0, Panel.ClientID.Length - 6)));
-            Button.Attributes.Add("onclick", "this.parentNode.style.visibility='hidden';" + Page.ClientScript.GetPostBackEventReference(this, Panel.ClientID.Substring(0, Panel.ClientID.Length - 6)) + ";return false;");
+            Button.Attributes.Add("onclick", "this.parentNode.parentNode.style.visibility='hidden';" + Page.ClientScript.GetPostBackEventReference(this, Panel.ClientID.Substring(0, Panel.ClientID.Length - 6)) + ";return false;");
 
          return Control;
         }
