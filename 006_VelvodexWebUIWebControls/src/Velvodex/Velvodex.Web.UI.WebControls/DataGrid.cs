@@ -127,6 +127,9 @@ namespace Velvodex.Web.UI.WebControls
 
             for (iColumn = 0; iColumn < e.Item.Cells.Count - 1; iColumn++)
             {
+                //kolumny inne niż TemplateColumn (w tym generowane) nie mają szablonu edycji
+                TemplateColumn Template = (iColumn < Columns.Count) ? Columns[iColumn] as TemplateColumn : null;
+
                 if (Roles.Length > iColumn)
                 {
                     if (!IsAccess(Roles[iColumn])) e.Item.Cells[iColumn].Visible = false;
@@ -144,7 +147,7 @@ namespace Velvodex.Web.UI.WebControls
                     if (!((Access) && ((EditItemCellIndex == -1) || (EditItemCellIndex == iColumn))))
                     {
 
-                        if (Columns.Count > iColumn && Columns[iColumn] is TemplateColumn && ((TemplateColumn)Columns[iColumn]).EditItemTemplate != null)
+                        if (Template != null && Template.EditItemTemplate != null)
                         {
                             foreach (Control Control in e.Item.Cells[iColumn].Controls)
                             {
@@ -158,7 +161,7 @@ namespace Velvodex.Web.UI.WebControls
                     }
                 }
 
-                if ((Columns.Count > iColumn && Columns[iColumn] is TemplateColumn && ((TemplateColumn)Columns[iColumn]).EditItemTemplate != null) && (ItemCellCommand != null) && ((e.Item.ItemIndex != EditItemIndex) || (((e.Item.ItemIndex == EditItemIndex) && (EditItemCellIndex != iColumn)) && (EditItemCellIndex != -1))))
+                if ((Template != null && Template.EditItemTemplate != null) && (ItemCellCommand != null) && ((e.Item.ItemIndex != EditItemIndex) || (((e.Item.ItemIndex == EditItemIndex) && (EditItemCellIndex != iColumn)) && (EditItemCellIndex != -1))))
                 {
 
                     Access = true;
