@@ -21,7 +21,9 @@ namespace Backend.Tests
         static readonly string Port = Setting("STANDIN_PORT", "14330");
         protected static readonly string Server = Address + "," + Port;
         protected const string Database = "VelvoDexTests", User = "velvodex", Pass = "VelvoDex1";
-        protected static readonly string ConnectionStr = "Server=" + Server + ";Database=" + Database + ";UID=" + User + ";PWD=" + Pass + ";";
+        // SqlClient leaves each connection a one-shot timer that fires at its Connect Timeout; one firing while xunit
+        // unloads the test domain makes Mono's timer thread fail and the run hang, so the timeout lies beyond the run
+        protected static readonly string ConnectionStr = "Server=" + Server + ";Database=" + Database + ";UID=" + User + ";PWD=" + Pass + ";Connect Timeout=300;";
         static readonly Lazy<string> Installed = new Lazy<string>(() => Install(Database));
 
         static BackendTest()
