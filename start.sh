@@ -17,11 +17,11 @@ fi
 ./build.sh
 stubs/standin.sh start
 if [ -z "$(mysql -N -e "SHOW DATABASES LIKE '$DB_NAME'")" ]; then
-  (cd 005_DataControl/src/USLClinet/bin/Debug/net48 &&
+  (cd USLClinet/bin/Debug/net48 &&
    mono USLClinet.exe "$STANDIN_ADDRESS,$STANDIN_PORT" "$DB_NAME" "$DB_USER" "$DB_PASS" "$ADMIN_USER" "$ADMIN_PASS" DbLayer/Db.sql)
 fi
 mkdir -p web/bin "$run"
-cp Backend/bin/Debug/net48/VelvoDex.Backend.dll 006_VelvodexWebUIWebControls/src/Velvodex/Velvodex.Web.UI.WebControls/bin/Debug/net48/Velvodex.Web.UI.WebControls.dll web/bin/
+cp Backend/bin/Debug/net48/VelvoDex.Backend.dll Velvodex.Web.UI.WebControls/bin/Debug/net48/Velvodex.Web.UI.WebControls.dll web/bin/
 stop_web
 sleep 1
 LANG=C.UTF-8 nohup fastcgi-mono-server4 /applications=/:"$root/web" /socket=tcp:127.0.0.1:"$FASTCGI_PORT" >"$run/fastcgi.log" 2>&1 &
