@@ -135,15 +135,15 @@ namespace Velvodex.Web.UI.WebControls
 
             Panel.Controls.Add(Image);
 
-            System.Web.UI.WebControls.Panel Panel3 = new System.Web.UI.WebControls.Panel();
+            System.Web.UI.WebControls.Panel PanelButtons = new System.Web.UI.WebControls.Panel();
 
-            Panel3.Style.Add("text-align", "center");
-            Panel.Controls.Add(Panel3);
+            PanelButtons.Style.Add("text-align", "center");
+            Panel.Controls.Add(PanelButtons);
 
             System.Web.UI.WebControls.Button Button = new System.Web.UI.WebControls.Button();
             Button.Text = "Anuluj";
             Button.CssClass = "button";
-            Panel3.Controls.Add(Button);
+            PanelButtons.Controls.Add(Button);
 
 
             Controls.Add(Panel);

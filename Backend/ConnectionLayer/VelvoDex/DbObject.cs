@@ -53,7 +53,7 @@ namespace ConnectionLayer.VelvoDex
 
         protected void DbUpdate(string IdentifyColumn)
         {
-            string UpdateStr = "";
+            string key = "";
             string ValuesStr = "";
             string WhereStr = "";
             string IdStr = "";
@@ -63,31 +63,31 @@ namespace ConnectionLayer.VelvoDex
 
             foreach (DataRow row in QueryTypes.Tables[0].Rows)
             {
-                UpdateStr = row["COLUMN_NAME"].ToString();
+                key = row["COLUMN_NAME"].ToString();
 
-                PropertyInfo pi = this.GetType().GetProperty(UpdateStr);
+                PropertyInfo pi = this.GetType().GetProperty(key);
 
                 if (pi != null)
                 {
-                    QueryValues.Add(UpdateStr, pi.GetValue(this, null));
+                    QueryValues.Add(key, pi.GetValue(this, null));
 
                     if (row["CHARACTER_SET_NAME"].ToString() == "")
-                        QueryValues[UpdateStr] = QueryValues[UpdateStr].ToString().Replace(',', '.');
+                        QueryValues[key] = QueryValues[key].ToString().Replace(',', '.');
 
-                    if (IdentifyColumn.ToUpper() == UpdateStr.ToUpper())
-                        WhereStr += UpdateStr + "=@" + UpdateStr + " AND ";
+                    if (IdentifyColumn.ToUpper() == key.ToUpper())
+                        WhereStr += key + "=@" + key + " AND ";
 
                     if (row["CONSTRAINT_TYPE"].ToString() != "PRIMARY KEY")
                     {
-                        if (((QueryValues[UpdateStr].ToString() != "0") || (row["CONSTRAINT_TYPE"].ToString() != "FOREIGN KEY")))
-                            ValuesStr += UpdateStr + "=@" + UpdateStr + " ,";
+                        if (((QueryValues[key].ToString() != "0") || (row["CONSTRAINT_TYPE"].ToString() != "FOREIGN KEY")))
+                            ValuesStr += key + "=@" + key + " ,";
                     }
                     else
                     {
-                        IdStr = UpdateStr;
+                        IdStr = key;
 
                         if (IdentifyColumn == "")
-                            WhereStr += UpdateStr + "=@" + UpdateStr + " AND ";
+                            WhereStr += key + "=@" + key + " AND ";
                     }
                 }
             }
@@ -169,9 +169,9 @@ namespace ConnectionLayer.VelvoDex
 
                 else if (this.GetType().GetProperty(PropertyName).PropertyType.Name == "Single")
                 {
-					double ddd = 0;
+					double Number = 0;
 					
-                    if ((PropertyValue != "") && (double.TryParse(PropertyValue, out ddd)))
+                    if ((PropertyValue != "") && (double.TryParse(PropertyValue, out Number)))
                         this.GetType().GetProperty(PropertyName).SetValue(this, (float)Convert.ToDouble(PropertyValue), null);
                 }
 

@@ -21,7 +21,7 @@ namespace DbLayer.VelvoDex
         protected int DbInsert()
         {
             DbTypesFill();
-            string Columns = "", Prams = "", Column="";
+            string Columns = "", Params = "", Column="";
             QueryValues.Clear();
             foreach (DataRow dRow in QueryTypes.Tables[0].Rows)
             {
@@ -71,14 +71,14 @@ namespace DbLayer.VelvoDex
                         }
                         
                         Columns += Column + " ,";
-                        Prams += "@" + Column + " ,";
+                        Params += "@" + Column + " ,";
                     }
                 }
             }
 
             Columns = Columns.Substring(0, Columns.Length - 1);
-            Prams = Prams.Substring(0, Prams.Length - 1);
-            this.Query = "INSERT INTO "+GetType().Name+"(" + Columns + ") VALUES (" + Prams + "); SELECT SCOPE_IDENTITY() IDENT";
+            Params = Params.Substring(0, Params.Length - 1);
+            this.Query = "INSERT INTO "+GetType().Name+"(" + Columns + ") VALUES (" + Params + "); SELECT SCOPE_IDENTITY() IDENT";
             return Convert.ToInt32(this.SQLRESULT("IDENT"));
         }
         protected void DbUpdate()
@@ -91,7 +91,7 @@ namespace DbLayer.VelvoDex
 
             DbTypesFill();
 
-            string Columns = "", Prams = "", Where="", Column="", IdentCol="";
+            string Columns = "", Where="", Column="", IdentCol="";
             QueryValues.Clear();
             foreach (DataRow dRow in QueryTypes.Tables[0].Rows)
             {
@@ -224,16 +224,16 @@ namespace DbLayer.VelvoDex
                                 ((RadioButtonList)Control.FindControl(_PropertyInfo.Name)).SelectedValue = Value;
                                 break;
                             case "CheckBoxList":
-                                string[] CekBoxArr = Value.Split('#');
-                                foreach (string ValueItem in CekBoxArr)
-                                    for (int IND = 0; IND < ((CheckBoxList)Control.FindControl(_PropertyInfo.Name)).Items.Count; IND++)
-                                        if (((CheckBoxList)Control.FindControl(_PropertyInfo.Name)).Items[IND].Value == ValueItem)
-                                            ((CheckBoxList)Control.FindControl(_PropertyInfo.Name)).Items[IND].Selected = true;
+                                string[] CheckBoxValues = Value.Split('#');
+                                foreach (string ValueItem in CheckBoxValues)
+                                    for (int Index = 0; Index < ((CheckBoxList)Control.FindControl(_PropertyInfo.Name)).Items.Count; Index++)
+                                        if (((CheckBoxList)Control.FindControl(_PropertyInfo.Name)).Items[Index].Value == ValueItem)
+                                            ((CheckBoxList)Control.FindControl(_PropertyInfo.Name)).Items[Index].Selected = true;
                                 break;
                             case "controls_date_datecontrol_ascx":
-                                PropertyInfo _PropertyInfo1 = Control.FindControl(_PropertyInfo.Name).GetType().GetProperty("Date");
+                                PropertyInfo DateProperty = Control.FindControl(_PropertyInfo.Name).GetType().GetProperty("Date");
                                 if (Convert.ToDateTime(Value) != DateTime.MinValue)
-                                        _PropertyInfo1.SetValue(Control.FindControl(_PropertyInfo.Name), Convert.ToDateTime(Value), null);
+                                        DateProperty.SetValue(Control.FindControl(_PropertyInfo.Name), Convert.ToDateTime(Value), null);
                                 break;
                             default:
                                 break;

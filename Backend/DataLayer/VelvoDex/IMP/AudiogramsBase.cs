@@ -81,11 +81,11 @@ namespace DataLayer.VelvoDex.IMP {
             DbSQL.SQLNON();
          }
 
-         DbSQL DbSQL2 = new DbSQL();
-         DbSQL2.Query = "SELECT IdAudiogramsBase FROM AudiogramsBase WHERE IdAudiograms=@IdAudiograms AND DateTo IS NULL AND IdAudiogramsBase<>@IdAudiogramsBase";
-         DbSQL2.QueryValuesAdd("IdAudiograms", IdAudiograms.ToString());
-         DbSQL2.QueryValuesAdd("IdAudiogramsBase", IdAudiogramsBase);
-         if (DbSQL2.SQLRESULT("IdAudiogramsBase") == "") {
+         DbSQL DbSQLOpenBase = new DbSQL();
+         DbSQLOpenBase.Query = "SELECT IdAudiogramsBase FROM AudiogramsBase WHERE IdAudiograms=@IdAudiograms AND DateTo IS NULL AND IdAudiogramsBase<>@IdAudiogramsBase";
+         DbSQLOpenBase.QueryValuesAdd("IdAudiograms", IdAudiograms.ToString());
+         DbSQLOpenBase.QueryValuesAdd("IdAudiogramsBase", IdAudiogramsBase);
+         if (DbSQLOpenBase.SQLRESULT("IdAudiogramsBase") == "") {
             if (IsNew) return Insert();
             else return Update();
          }

@@ -172,12 +172,12 @@ namespace DataLayer.VelvoDex.IMP
         /// <returns></returns>
         public EmployeesWorkPlaces GetEmployeesWorkPlaces(DateTime Date)
         {
-            EmployeesWorkPlaces _EmployeesWorkPlaces = new EmployeesWorkPlaces();
-            _EmployeesWorkPlaces.WorkPlaces = new WorkPlaces();
+            EmployeesWorkPlaces Result = new EmployeesWorkPlaces();
+            Result.WorkPlaces = new WorkPlaces();
             foreach (EmployeesWorkPlaces row in this.EmployeesWorkPlaces)
                 if (row.WorkDateFrom <= Date && (row.WorkDateTo >= Date || row.WorkDateTo == DateTime.MinValue))
-                    _EmployeesWorkPlaces = row;
-            return _EmployeesWorkPlaces;
+                    Result = row;
+            return Result;
         }
 
         /// <summary>

@@ -155,7 +155,7 @@ namespace DataLayer.VelvoDex.IMP
     /// </summary>
     private void FillCheckDateTo()
     {
-      string H = "";
+      string NextWorkDateFrom = "";
       QueryValues.Clear();
       Query = "SELECT * FROM EmployeesWorkPlaces WHERE IdEmployees=@IdEmployees ";
       Query += " ORDER BY WorkDateFrom DESC, IdEmployeesWorkPlaces DESC";
@@ -168,12 +168,12 @@ namespace DataLayer.VelvoDex.IMP
         {
           Query = "UPDATE EmployeesWorkPlaces SET WorkDateTo=@WorkDateTo WHERE IdEmployeesWorkPlaces=@IdEmployeesWorkPlaces AND (WorkDateFrom<=@WorkDateTo OR @WorkDateTo IS NULL) ";
           QueryValues.Clear();
-          if (H == "") QueryValues.Add("WorkDateTo", DBNull.Value);
-          else QueryValues.Add("WorkDateTo", Convert.ToDateTime(H).AddDays(-1));
+          if (NextWorkDateFrom == "") QueryValues.Add("WorkDateTo", DBNull.Value);
+          else QueryValues.Add("WorkDateTo", Convert.ToDateTime(NextWorkDateFrom).AddDays(-1));
           QueryValues.Add("IdEmployeesWorkPlaces", DR["IdEmployeesWorkPlaces"].ToString());
           SQLNON();
 
-          H = DR["WorkDateFrom"].ToString();
+          NextWorkDateFrom = DR["WorkDateFrom"].ToString();
         }
       }
     }

@@ -78,11 +78,11 @@ namespace DataLayer.VelvoDex.IMP
         /// <returns></returns>
         public WorkPlacesDates GetWorkPlacesDates(DateTime Date)
         {
-            WorkPlacesDates _WorkPlacesDates = new WorkPlacesDates();
+            WorkPlacesDates Result = new WorkPlacesDates();
             foreach (WorkPlacesDates row in this.WorkPlacesDates)
                 if (row.CheckDateFrom <= Date && (row.CheckDateTo >= Date || row.CheckDateTo == DateTime.MinValue))
-                    _WorkPlacesDates = row;
-            return _WorkPlacesDates;
+                    Result = row;
+            return Result;
         }
         
         private DateTime _CheckDateFrom = DateTime.MinValue;

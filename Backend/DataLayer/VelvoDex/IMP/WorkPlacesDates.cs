@@ -111,14 +111,14 @@ namespace DataLayer.VelvoDex.IMP
         /// <returns></returns>
         public List<WorkPlacesParams> GetWorkPlacesParams(string FactorsKey)
         {
-            List<WorkPlacesParams> _WorkPlacesParams = new List<WorkPlacesParams>();
+            List<WorkPlacesParams> ResultList = new List<WorkPlacesParams>();
             foreach (WorkPlacesParams row in this.WorkPlacesParams)
             {
                 if (row.Factors.Keys== FactorsKey)
-                    _WorkPlacesParams.Add(row);
+                    ResultList.Add(row);
             }
-            if (_WorkPlacesParams.Count>0)
-                return _WorkPlacesParams;
+            if (ResultList.Count>0)
+                return ResultList;
             else
                 return null;
         }

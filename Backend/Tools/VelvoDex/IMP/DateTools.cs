@@ -6,27 +6,27 @@ namespace Tools.VelvoDex.IMP
     {
         public static float Years(DateTime DateStart, DateTime DateEnd)
         {
-            float AmountOfDays = 0;
+            float AmountOfYears = 0;
             float DaysInYear = 0;
             float FarctionYear = 0;
 
-            DateTime DataStartYear, DateEndYear;
+            DateTime DateStartYear, DateEndYear;
 
             for (int i = DateStart.Year; i <= DateEnd.Year; i++)
             {
-                DataStartYear = new DateTime(i, 1, 1);
+                DateStartYear = new DateTime(i, 1, 1);
                 DateEndYear = new DateTime(i, 12, 31);
 
-                DaysInYear = (DateEndYear - DataStartYear).Days;
+                DaysInYear = (DateEndYear - DateStartYear).Days;
 
                 if (i == DateStart.Year)
-                    DataStartYear = DateStart;
+                    DateStartYear = DateStart;
                 if (i == DateEnd.Year)
                     DateEndYear = DateEnd;
 
-                AmountOfDays += (DateEndYear - DataStartYear).Days / DaysInYear;
+                AmountOfYears += (DateEndYear - DateStartYear).Days / DaysInYear;
             }
-            return AmountOfDays;
+            return AmountOfYears;
         }
     }
 }
