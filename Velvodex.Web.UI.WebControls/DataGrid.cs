@@ -155,7 +155,7 @@ namespace Velvodex.Web.UI.WebControls
                             }
 
 
-                            ((TemplateColumn)Columns[iColumn]).ItemTemplate.InstantiateIn((Control)e.Item.Cells[iColumn]);
+                            Template.ItemTemplate.InstantiateIn(e.Item.Cells[iColumn]);
                         }
 
                     }

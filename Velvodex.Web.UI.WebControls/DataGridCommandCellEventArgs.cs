@@ -5,7 +5,7 @@ namespace Velvodex.Web.UI.WebControls
 {
     public class DataGridCommandCellEventArgs : DataGridCommandEventArgs
     {
-         public DataGridCommandCellEventArgs(DataGridItem item, object commandSource,  CommandEventArgs orginalArgs) : base((DataGridItem)item, commandSource, orginalArgs)
+         public DataGridCommandCellEventArgs(DataGridItem item, object commandSource,  CommandEventArgs orginalArgs) : base(item, commandSource, orginalArgs)
         {
         }
     }

@@ -15,7 +15,6 @@ namespace Velvodex.Web.UI.WebControls
         {
             set
             {
-                string x = value;
             }
         
         }

@@ -22,7 +22,6 @@ namespace Velvodex.Web.UI.WebControls
         private ArrayList _ArrayListWindow = new ArrayList();
 
         public object Target;
-        private int _nn=0; 
         private string CreateControlId()
         {
             string NewName = "";
@@ -92,7 +91,7 @@ namespace Velvodex.Web.UI.WebControls
         }
 
         private Control DrawControl( Control Control)
-        {   _nn+=100;
+        {
             System.Web.UI.WebControls.Panel PanelGlass = new System.Web.UI.WebControls.Panel();
             PanelGlass.ID = Control.ID + "_PanelGlass";
 

@@ -15,14 +15,12 @@ namespace ConnectionLayer.VelvoDex
         public static string CreateSQL(string query)
         {
             int i = 1;
-            string bef;
 
             Match m = null;
 
             while (!string.IsNullOrEmpty((m = Regex.Match(query, @"(@[^a-zA-Z0-9_@])|(@$)")).Value))
             {
-                bef = query.Substring(0, m.Index + 1);
-                query = bef + "p" + i++ + query.Substring(m.Index + 1);
+                query = query.Substring(0, m.Index + 1) + "p" + i++ + query.Substring(m.Index + 1);
             }
 
             return query;

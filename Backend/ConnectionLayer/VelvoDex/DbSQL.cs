@@ -114,10 +114,10 @@ namespace ConnectionLayer.VelvoDex
 
             for (int i = 0; i < param.Length; i++)
             {
-                if (param[i].ToString().ToLower() == "null")
+                if (param[i].ToLower() == "null")
                     Cmd.Parameters.Add("@p" + (i + 1), DBNull.Value);
                 else
-                    Cmd.Parameters.Add("@p" + (i + 1), param[i].ToString());
+                    Cmd.Parameters.Add("@p" + (i + 1), param[i]);
             }
 
 			if (Conn.State == ConnectionState.Closed) Conn.Open();
@@ -145,10 +145,10 @@ namespace ConnectionLayer.VelvoDex
 
             for (int i = 0; i < param.Length; i++)
             {
-                if (param[i].ToString().ToLower() == "null")
+                if (param[i].ToLower() == "null")
                     Cmd.Parameters.Add("@p" + (i + 1), DBNull.Value);
                 else
-                    Cmd.Parameters.Add("@p" + (i + 1), param[i].ToString());
+                    Cmd.Parameters.Add("@p" + (i + 1), param[i]);
             }
 
 
@@ -169,10 +169,10 @@ namespace ConnectionLayer.VelvoDex
 
             for (int i = 0; i < param.Length; i++)
             {
-                if (param[i].ToString().ToLower() == "null")
+                if (param[i].ToLower() == "null")
                     Cmd.Parameters.Add("@p" + (i + 1), DBNull.Value);
                 else
-                    Cmd.Parameters.Add("@p" + (i + 1), param[i].ToString());
+                    Cmd.Parameters.Add("@p" + (i + 1), param[i]);
             }
 
             try { Cmd.ExecuteNonQuery(); }

@@ -18,11 +18,7 @@ namespace DbLayer.VelvoDex
             Match match = null;
             while (!string.IsNullOrEmpty((match = Regex.Match(query, "(@[^a-zA-Z0-9_@])|(@$)")).Value))
             {
-                string head = query.Substring(0, match.Index + 1);
-                string prefix = "p";
-                int currentIndex = paramIndex++;
-                string tail = query.Substring(match.Index + 1);
-                query = head + prefix + currentIndex + tail;
+                query = query.Substring(0, match.Index + 1) + "p" + paramIndex++ + query.Substring(match.Index + 1);
             }
             return query;
         }

@@ -318,9 +318,9 @@ namespace DbLayer.VelvoDex
                 else if (GetType().GetProperty(PropertyName).PropertyType.Name == "Boolean")
                 {
                     if (PropertyValue == "" || PropertyValue.ToUpper() == "FALSE" || PropertyValue == "0")
-                        GetType().GetProperty(PropertyName).SetValue(this, Convert.ToBoolean(false), null);
+                        GetType().GetProperty(PropertyName).SetValue(this, false, null);
                     else
-                        GetType().GetProperty(PropertyName).SetValue(this, Convert.ToBoolean(true), null);
+                        GetType().GetProperty(PropertyName).SetValue(this, true, null);
                 }
                 else if (GetType().GetProperty(PropertyName).PropertyType.Name == "Single")
                 {

@@ -174,10 +174,10 @@ namespace DbLayer.VelvoDex {
 
             for (int i = 0; i < param.Length; i++)
             {
-                if (param[i].ToString().ToLower() == "null")
+                if (param[i].ToLower() == "null")
                     cmd.Parameters.Add("@p" + (i + 1), DBNull.Value);
                 else
-                    cmd.Parameters.Add("@p" + (i + 1), param[i].ToString());
+                    cmd.Parameters.Add("@p" + (i + 1), param[i]);
             }
 
             if (conn.State == ConnectionState.Closed) conn.Open();
@@ -210,10 +210,10 @@ namespace DbLayer.VelvoDex {
  
             for (int i = 0; i < param.Length; i++)
             {
-                if (param[i].ToString().ToLower() == "null")
+                if (param[i].ToLower() == "null")
                     cmd.Parameters.Add("@p" + (i + 1), DBNull.Value);
                 else
-                    cmd.Parameters.Add("@p" + (i + 1), param[i].ToString());
+                    cmd.Parameters.Add("@p" + (i + 1), param[i]);
             }
             SqlDataAdapter da = new SqlDataAdapter(cmd);
             DataSet dst = new DataSet();
@@ -235,10 +235,10 @@ namespace DbLayer.VelvoDex {
             
             for (int i = 0; i < param.Length; i++)
             {
-                if (param[i].ToString().ToLower() == "null")
+                if (param[i].ToLower() == "null")
                     cmd.Parameters.Add("@p" + (i + 1), DBNull.Value);
                 else
-                    cmd.Parameters.Add("@p" + (i + 1), param[i].ToString());
+                    cmd.Parameters.Add("@p" + (i + 1), param[i]);
             }
             cmd.ExecuteNonQuery();
             if (IsClose) conn.Close();

@@ -56,22 +56,18 @@ namespace AlgorithmsLayer.VelvoDex.IMP
         public Calculations(ArrayList CentylsList, ArrayList kHzList, int IdEmployees, DateTime DateBegin, 
         DateTime DateFinish, DateTime DatePrevious, Sex Sex, float Age, float WorkTime, bool IsChemical, bool IsSmoking, bool IsUpperPressure)
         {
-            LEx8h LEx8hTemp = new LEx8h(IdEmployees, DateBegin, DateFinish, false);
-            LEx8h LEx8hStandardTemp = new LEx8h(IdEmployees, DateBegin, DateFinish, true);
+            LEx8h = new LEx8h(IdEmployees, DateBegin, DateFinish, false);
+            LEx8hStandard = new LEx8h(IdEmployees, DateBegin, DateFinish, true);
             LEx8hPrevious = new LEx8h(IdEmployees, DatePrevious, DateFinish, false);
             LEx8hPreviousStandard = new LEx8h(IdEmployees, DatePrevious, DateFinish, true);
-
-
-            LEx8h = LEx8hTemp;
-            LEx8hStandard = LEx8hStandardTemp;
 
             //Obliczanie NIPTS oraz PTS - wstepny blok dla wszystkich CentylIndic (11), i wszystkich n
             Centyl c;
             foreach (float f in CentylsList)
             {
                 c = new Centyl(f, kHzList);
-                c.LEx8h = LEx8hTemp;
-                c.LEx8hStandard = LEx8hStandardTemp;
+                c.LEx8h = LEx8h;
+                c.LEx8hStandard = LEx8hStandard;
                 c.CreateHTLA(Sex, Age);
                 c.CreateNIPTS(WorkTime);
                 c.CreatePTS(IsChemical, IsSmoking, IsUpperPressure);

@@ -22,7 +22,7 @@ namespace AlgorithmsLayer.VelvoDex.IMP
 
         public HTLA(float Centyl, FactorskHz FactorskHz, Sex Sex, float Age)
         {
-            float a = (float)typeof(FactorskHz).GetProperty("a" + Sex).GetValue(FactorskHz, null); ;
+            float a = (float)typeof(FactorskHz).GetProperty("a" + Sex).GetValue(FactorskHz, null);
             float bu = (float)typeof(FactorskHz).GetProperty("bu" + Sex).GetValue(FactorskHz, null);
             float bl = (float)typeof(FactorskHz).GetProperty("bl" + Sex).GetValue(FactorskHz, null);
 

@@ -69,7 +69,7 @@ namespace AlgorithmsLayer.VelvoDex.IMP
                                 LEx8hValue = (float)(10 * Math.Log10(0.125 * ((8 - (workPlacesParam.UseProtect ? workPlacesParam.ProtectTime : 0)) * Math.Pow(10.0, 0.1 * (LEx8hValue + workPlacesParam.Impulse)) + (workPlacesParam.UseProtect ? workPlacesParam.ProtectTime : 0) * Math.Pow(10.0, 0.1 * (LEx8hValue + workPlacesParam.Impulse - workPlacesParam.PNR)))));
 
                             tb1h += (float)(diff * Math.Pow(10.0, 0.1 * LEx8hValue));
-                            T += (float)diff;
+                            T += diff;
                         }
 
             if (T > 0)

@@ -46,12 +46,12 @@ namespace AlgorithmsLayer.VelvoDex.IMP
                 if (Centyl > 0.5) //Zakładamy, ze mogą być wszystkie 3 Centyle
                 {
                     NIPTSUpper = (float)((FactorskHz.Xu + FactorskHz.Yu * Math.Log10(Math.Max(WorkTime, 10) / 1)) * Math.Pow(LEx8h - FactorskHz.L0, 2) * Math.Min(1, Math.Log10(WorkTime + 1) / Math.Log10(11)));
-                    NIPTSValue = (float)(NIPTSMS + FactorsQ.Find(Centyl).k * NIPTSUpper);
+                    NIPTSValue = NIPTSMS + FactorsQ.Find(Centyl).k * NIPTSUpper;
                 }
                 else
                 {
                     NIPTSLower = (float)((FactorskHz.Xl + FactorskHz.Yl * Math.Log10(Math.Max(WorkTime, 10) / 1)) * Math.Pow(LEx8h - FactorskHz.L0, 2) * Math.Min(1, Math.Log10(WorkTime + 1) / Math.Log10(11)));
-                    NIPTSValue = (float)(NIPTSMS - FactorsQ.Find(Centyl).k * NIPTSLower);
+                    NIPTSValue = NIPTSMS - FactorsQ.Find(Centyl).k * NIPTSLower;
                 }
             }
 

@@ -30,7 +30,7 @@ namespace AlgorithmsLayer.VelvoDex.IMP
                 Delta = (H0_5 - H0_9) / 1.282f;
 
             ErrU = (Tf - ErrUExp) / Delta;
-            RiskValue = (int)Math.Round((FactorsPrf.Find((float)ErrU).prf * 100), 0);
+            RiskValue = (int)Math.Round((FactorsPrf.Find(ErrU).prf * 100), 0);
         }
     }
 }

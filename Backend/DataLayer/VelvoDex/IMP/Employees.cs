@@ -103,11 +103,9 @@ namespace DataLayer.VelvoDex.IMP
         /// </summary>
         public float Age(DateTime Date)
         {
-            DateTime _BirthDate = this.BirthDate;
-            DateTime _Date = Date;
-            if (_Date == DateTime.MinValue) _Date = DateTime.Now;
-            if (_BirthDate != DateTime.MinValue)
-                return (float)DateTools.Years(_BirthDate, _Date);
+            if (Date == DateTime.MinValue) Date = DateTime.Now;
+            if (BirthDate != DateTime.MinValue)
+                return DateTools.Years(BirthDate, Date);
             else
                 return 0;
         }

@@ -314,7 +314,6 @@ namespace DataLayer.VelvoDex.IMP
     /// <returns>Identyfikator utworzonego rekordu</returns>
     public int Save()
     {
-      DbSQL DBC = new DbSQL();
       //Wykonanie operacji w zależności od stanu IsNew
       if (IsNew) IdEmployeesExaminations = Insert();
       else

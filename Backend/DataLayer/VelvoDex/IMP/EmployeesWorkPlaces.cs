@@ -112,7 +112,7 @@ namespace DataLayer.VelvoDex.IMP
     public int Insert()
     {
       Query = "UPDATE EmployeesWorkPlaces SET WorkDateTo=@WorkDate WHERE IdEmployees=@IdEmployees AND WorkDateTo IS NULL AND WorkDateFrom<=@WorkDate";
-      QueryValues.Add("WorkDate", Convert.ToDateTime(this.WorkDateFrom).AddDays(-1));
+      QueryValues.Add("WorkDate", this.WorkDateFrom.AddDays(-1));
       QueryValues.Add("IdEmployees", this.IdEmployees);
       SQLNON();
 

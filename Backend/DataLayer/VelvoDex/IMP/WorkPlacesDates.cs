@@ -125,24 +125,17 @@ namespace DataLayer.VelvoDex.IMP
 
         public int Save()
         {
-            WorkPlacesParams _WorkPlacesParams;
             if (this.IsNew)
             {
                 this.Insert();
                 foreach (WorkPlacesParams row in this.WorkPlacesParams)
-                {
-                    _WorkPlacesParams = row;
-                    _WorkPlacesParams.IdWorkPlacesDates = this.IdWorkPlacesDates;
-                }
+                    row.IdWorkPlacesDates = this.IdWorkPlacesDates;
             }
             else
             {
                 this.Update();
                 foreach (WorkPlacesParams row in this.WorkPlacesParams)
-                {
-                    _WorkPlacesParams = row;
-                    _WorkPlacesParams.IdWorkPlacesDates = this.IdWorkPlacesDates;
-                }
+                    row.IdWorkPlacesDates = this.IdWorkPlacesDates;
             }
             this.SaveCollection();
             this.FillCheckDateTo();

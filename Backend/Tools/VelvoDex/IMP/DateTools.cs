@@ -8,7 +8,6 @@ namespace Tools.VelvoDex.IMP
         {
             float AmountOfYears = 0;
             float DaysInYear = 0;
-            float FarctionYear = 0;
 
             DateTime DateStartYear, DateEndYear;
 
