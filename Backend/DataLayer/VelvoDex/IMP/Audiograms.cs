@@ -58,7 +58,7 @@ namespace DataLayer.VelvoDex.IMP
         #region Properties
 
         /// <summary>
-        /// Pierwsza data badañ
+        /// Pierwsza data badań
         /// </summary>
         public DateTime LastAudiogramsDateFrom
         {
@@ -67,7 +67,7 @@ namespace DataLayer.VelvoDex.IMP
         }
 
         /// <summary>
-        /// Ostatnia data badañ
+        /// Ostatnia data badań
         /// </summary>
         public DateTime LastAudiogramsDateTo
         {
@@ -94,7 +94,7 @@ namespace DataLayer.VelvoDex.IMP
         }
 
         /// <summary>
-        /// Data badañ
+        /// Data badań
         /// </summary>
         public DateTime Date
         {
@@ -231,7 +231,7 @@ namespace DataLayer.VelvoDex.IMP
             set { _RSTS = value; }
         }
         /// <summary>
-        /// œrednia ucho lewe
+        /// średnia ucho lewe
         /// </summary>
         public float LAverage
         {
@@ -239,7 +239,7 @@ namespace DataLayer.VelvoDex.IMP
             set { _LAverage = value; }
         }
         /// <summary>
-        /// œrednia ucho prawe
+        /// średnia ucho prawe
         /// </summary>
         public float RAverage
         {
@@ -248,7 +248,7 @@ namespace DataLayer.VelvoDex.IMP
         }
 
         /// <summary>
-        /// Obs³uga bazowych audiogramów
+        /// Obsługa bazowych audiogramów
         /// </summary>
         /// <returns></returns>
         public Int32 Save()

@@ -41,7 +41,7 @@ namespace DataLayer.VelvoDex.IMP
         }
 
         /// <summary>
-        /// P³eæ na dany dzieñ
+        /// Płeć na dany dzień
         /// </summary>
         public Sex Sex
         {
@@ -50,7 +50,7 @@ namespace DataLayer.VelvoDex.IMP
         }
 
         /// <summary>
-        /// Status pracownika na dany dzieñ
+        /// Status pracownika na dany dzień
         /// </summary>
         public EmploeeStatus EmploeeStatus
         {
@@ -67,7 +67,7 @@ namespace DataLayer.VelvoDex.IMP
             set { _IdEmployees = value; }
         }
         /// <summary>
-        /// Imiê
+        /// Imię
         /// </summary>
         public String Name
         {
@@ -123,7 +123,7 @@ namespace DataLayer.VelvoDex.IMP
 
 
         /// <summary>
-        /// Zak³ad
+        /// Zakład
         /// </summary>
         public String LastWorkPlacesName
         {
@@ -148,7 +148,7 @@ namespace DataLayer.VelvoDex.IMP
         }
 
         /// <summary>
-        /// Wydzia³ pracy kolejno rozpocz¹tych
+        /// Wydział pracy kolejno rozpoczątych
         /// </summary>
         public List<EmployeesWorkPlaces> EmployeesWorkPlaces
         {
@@ -164,7 +164,7 @@ namespace DataLayer.VelvoDex.IMP
         }
 
         /// <summary>
-        /// Zac³¹d pracy dnia Date
+        /// Zacłąd pracy dnia Date
         /// </summary>
         /// <param name="Date"></param>
         /// <returns></returns>
@@ -195,7 +195,7 @@ namespace DataLayer.VelvoDex.IMP
         }
 
         /// <summary>
-        /// Data rozpoczêcia pracy
+        /// Data rozpoczęcia pracy
         /// </summary>
         public DateTime WorkTimeStart
         {
@@ -284,7 +284,7 @@ namespace DataLayer.VelvoDex.IMP
         }
 
         /// <summary>
-        /// Zak³ady których pracowa³
+        /// Zakłady których pracował
         /// </summary>
         private void SetEmployeesWorkPlaces()
         {

@@ -31,7 +31,7 @@ namespace DataLayer.VelvoDex.IMP
             set { _Name = value; }
         }
         /// <summary>
-        /// Pe³na nazwa stanowiska
+        /// Pełna nazwa stanowiska
         /// </summary>
         public string FullName
         {
@@ -47,7 +47,7 @@ namespace DataLayer.VelvoDex.IMP
             set { _Description = value; }
         }
         /// <summary>
-        /// Dzia³
+        /// Dział
         /// </summary>
         public string Department
         {
@@ -137,7 +137,7 @@ namespace DataLayer.VelvoDex.IMP
         }
 
         /// <summary>
-        /// Lista zak³adów/stanowisk
+        /// Lista zakładów/stanowisk
         /// </summary>
         /// <returns></returns>
         public static List<WorkPlaces> GetWorkPlaces()
@@ -146,7 +146,7 @@ namespace DataLayer.VelvoDex.IMP
         }
 
         /// <summary>
-        /// Lista zak³adów/stanowisk
+        /// Lista zakładów/stanowisk
         /// </summary>
         /// <param name="Name"></param>
         /// <param name="Descriptions"></param>

@@ -52,7 +52,7 @@ namespace DataLayer.VelvoDex.IMP
         }
 
         /// <summary>
-        /// U¿ytkownik utwrozenia
+        /// Użytkownik utwrozenia
         /// </summary>
         public int IdUsers
         {
@@ -61,7 +61,7 @@ namespace DataLayer.VelvoDex.IMP
         }
 
         /// <summary>
-        /// U¿ytkownik utwrozenia
+        /// Użytkownik utwrozenia
         /// </summary>
         public Users Users
         {
