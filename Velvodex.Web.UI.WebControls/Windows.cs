@@ -221,18 +221,13 @@ namespace Velvodex.Web.UI.WebControls
 
         public void RemoveWindow(string ClientID)
         {
-            bool Remove = false;
-
             for (int i = _ArrayListWindow.Count - 1; i >= 0; i--)
             {
-                Remove = false;
-
                 for (int j = this.Controls.Count - 1; j >= 0; j--)
                 {
                     if ((this.Controls[j].ClientID == ClientID + "_Panel") || (this.Controls[j].ClientID == ClientID + "_PanelGlass"))
                     {
                         this.Controls.RemoveAt(j);
-                        Remove = true;
                      }
                 }
 

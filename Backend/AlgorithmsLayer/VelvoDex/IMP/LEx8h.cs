@@ -27,7 +27,6 @@ namespace AlgorithmsLayer.VelvoDex.IMP
         {
             float tb1h = 0;
             var EWP = EmployeesWorkPlaces.GetEmployeesWorkPlaces(IdEmployees, DateBegin, DateFinish);
-            float time = 0;
             DateTime DateFrom;
             DateTime DateTo;
             float diff;
