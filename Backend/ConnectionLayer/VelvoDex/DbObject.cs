@@ -172,7 +172,7 @@ namespace ConnectionLayer.VelvoDex
 					double Number = 0;
 					
                     if ((PropertyValue != "") && (double.TryParse(PropertyValue, out Number)))
-                        this.GetType().GetProperty(PropertyName).SetValue(this, (float)Convert.ToDouble(PropertyValue), null);
+                        this.GetType().GetProperty(PropertyName).SetValue(this, (float)Number, null);
                 }
 
                 else if (this.GetType().GetProperty(PropertyName).PropertyType.Name == "OrderType")

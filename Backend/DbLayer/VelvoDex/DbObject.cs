@@ -326,7 +326,7 @@ namespace DbLayer.VelvoDex
                 {
                     tmpD = 0.0;
                     if (PropertyValue != "" && double.TryParse(PropertyValue, out tmpD))
-                        GetType().GetProperty(PropertyName).SetValue(this, (float)Convert.ToDouble(PropertyValue), null);
+                        GetType().GetProperty(PropertyName).SetValue(this, (float)tmpD, null);
                 }
                 else if (GetType().GetProperty(PropertyName).PropertyType.Name == "Sex")
                 {
